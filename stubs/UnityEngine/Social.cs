@@ -1,0 +1,39 @@
+// A stand-in for Unity (see README.md): the social API, which forwards to Social.Active, the
+// platform that a plug-in activates.
+using System;
+using UnityEngine.SocialPlatforms;
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface ILocalUser
+    {
+        bool authenticated { get; }
+        void Authenticate(Action<bool> callback);
+    }
+
+    public interface ILeaderboard
+    {
+    }
+
+    public interface ISocialPlatform
+    {
+        ILocalUser localUser { get; }
+        void ReportProgress(string achievementID, double progress, Action<bool> callback);
+        void ReportScore(long score, string board, Action<bool> callback);
+        void ShowAchievementsUI();
+    }
+}
+
+namespace UnityEngine
+{
+    public static class Social
+    {
+        public static ISocialPlatform Active { get; set; }
+
+        public static ILocalUser localUser { get { return Active.localUser; } }
+
+        public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
+        public static void ReportScore(long score, string board, Action<bool> callback) { Active.ReportScore(score, board, callback); }
+        public static void ShowAchievementsUI() { Active.ShowAchievementsUI(); }
+    }
+}
