@@ -46,6 +46,7 @@ public class CutSceneMenu : MonoBehaviour {
 	
 	public void loadNextScene () 
 	{
+		PlayerPrefs.SetInt ("Intro" + (cutSceneIndex + 1).ToString (), 1);
 		// Indices 0 to 2 all load the same scene. Any other index loads nothing.
 		if (cutSceneIndex == 0) 
 		{
