@@ -10,6 +10,7 @@ public static class Scenes
 {
     public static Menu menu;
     public static LevelMenu levelMenu;
+    public static CutSceneMenu cutscene;
 
     /// <summary>Builds the named scene; scenes other than these four are not built here.</summary>
     public static void Build(string name)
@@ -37,10 +38,11 @@ public static class Scenes
         return sprite;
     }
 
-    /// <summary>An element that slides from start to target and back.</summary>
-    public static MovingElementMenu Slider(string name, Transform parent, Vector2 start, Vector2 target)
+    /// <summary>A UI element that slides from start to target and back, in real time.</summary>
+    static MovingElementMenu Slider(string name, Transform parent, Vector2 start, Vector2 target)
     {
         MovingElementMenu slider = Add<MovingElementMenu>(name, parent);
+        slider.useStartTimeForCompute = true;
         slider.transform.position = start;
         slider.target = new GameObject(name + "Target").transform;
         slider.target.position = target;
@@ -140,7 +142,7 @@ public static class Scenes
 
     static void Cutscene()
     {
-        CutSceneMenu cutscene = Add<CutSceneMenu>("CutScene");
+        cutscene = Add<CutSceneMenu>("CutScene");
         cutscene.cutSceneIndex = 0;
         cutscene.loadTime = 6;
         cutscene.skipButton = Slider("Skip", null, new Vector2(10, -4), new Vector2(7, -4));
