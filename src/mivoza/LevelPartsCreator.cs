@@ -60,6 +60,7 @@ namespace mivoza
             activeWorld =PlayerPrefs.GetInt("CurrentWorld",1)-1;
             currentWorld = worlds[activeWorld];
             currentWorld.selectedLevel = PlayerPrefs.GetInt("CurrentLevel",1)-1;
+            gameLevelFragments = System.Array.ConvertAll(currentWorld.levels, level => level.fragment.gameObject);
         }
 		
 		public void stopBackgroundScroll(bool instant = false)
