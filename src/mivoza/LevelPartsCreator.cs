@@ -253,8 +253,8 @@ namespace mivoza
 			if (Camera.main.transform.position.x-fragmentsList[0].transform.position.x>0)
 			{
 				currentToErase.Add(fragmentsList[0]);
-				fragmentsList.RemoveAt(0);
 				addFragment();
+				fragmentsList.RemoveAt(0);
 			}
 			
 			int j=0;
