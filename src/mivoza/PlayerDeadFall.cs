@@ -61,7 +61,6 @@ namespace mivoza
 	                            Destroy(onHit.gameObject, 4.0f);
 	                        }
 	                    }
-	                    GameController.Instance.playerIsDead(deadType);
 						SendMessage("OnPlayerHit", this, SendMessageOptions.DontRequireReceiver);
 	                }
 	            }
