@@ -5,12 +5,13 @@ public class FPSCounter : MonoBehaviour
     public float updateInterval = 1.0f;
 
     private float accum = 0;
-    // FPS accumulated over the interval
+    // Frame time accumulated over the interval
     private int frames = 0;
     // Frames drawn over the interval
     private float timeleft;
     // Left time for current interval
     private float fps;
+    private float msec;
 
     void Awake()
     {
@@ -35,6 +36,7 @@ public class FPSCounter : MonoBehaviour
 			// Frames counted during the interval; with the default 1 s interval this equals frames
 			// per second.
 			fps = frames;
+			msec = accum / frames * 1000f;
 			timeleft = updateInterval;
 			accum = 0;
 			frames = 0;
@@ -53,7 +55,6 @@ public class FPSCounter : MonoBehaviour
         // Font 4% of the screen height. Example: 1080 px gives 43.
         style.fontSize = h * 2 / 50;
         style.normal.textColor = new Color(0.0f, 0.0f, 0.5f, 1.0f);
-        float msec = 0f;
         string text = string.Format("{0:0.0} ms ({1:0.} fps)", msec, fps);
         GUI.Label(rect, text, style);
     }
