@@ -110,6 +110,9 @@ namespace StandIn
 
         public static bool IsStopped(Animator animator) { return animator.stopped; }
 
+        /// <summary>The time that Simulate has stepped a particle system by.</summary>
+        public static float SimulatedTime(ParticleSystem particles) { return particles.simulatedTime; }
+
         public static void Seed(int seed) { UnityEngine.Random.generator = new System.Random(seed); }
     }
 }
