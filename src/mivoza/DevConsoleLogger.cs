@@ -15,7 +15,7 @@ namespace mivoza {
          * Private Constructor
          */
         DevConsoleLogger () {
-
+            logs = new List<LogElement> ();
         }
 
         /**
@@ -28,7 +28,8 @@ namespace mivoza {
          * @return void
          */
         public void addLog(string logText, LogType type, Color logColor = new Color ()) {
-
+            logs.Add (new LogElement { text = logText, color = logColor });
+            Debug.Log (logText);
         }
 
         /**
