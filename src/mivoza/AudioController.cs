@@ -85,6 +85,25 @@ namespace mivoza
 
         private void init()
         {
+            soundFiles = getValidFiles("Sounds");
+            soundFilesAmbient = getValidFiles("Ambient");
+            foreach (FileInfo file in soundFiles)
+                StartCoroutine(LoadFile(file.FullName, file.Name));
+            foreach (FileInfo file in soundFilesAmbient)
+                StartCoroutine(LoadAmbient(file.FullName));
+        }
+
+        /// <summary>
+        /// The sound files of a folder under persistentDataPath; a missing folder has none.
+        /// </summary>
+        private FileInfo[] getValidFiles(string folder)
+        {
+            DirectoryInfo dir = new DirectoryInfo(Path.Combine(Application.persistentDataPath, folder));
+            if (!dir.Exists)
+            {
+                return new FileInfo[0];
+            }
+            return Array.FindAll(dir.GetFiles(), file => IsValidFileType(file.Name));
         }
 
         private IEnumerator LoadAmbient(string path)
