@@ -139,6 +139,22 @@ public class GameplayTests : GameTest
         Assert.Equal(74f * 1.4f, JumpSpeed(level), 3);
     }
 
+    [Fact]
+    public void G2_TheJetpackThrustsWhileTheButtonIsHeld()
+    {
+        LevelScene level = Running();
+        level.player.setJetpack();
+        Host.Mouse(0, true);
+        Host.Frame(0.02f);
+        Assert.Equal(0f, level.body.velocity.y);
+        Host.Frame(0.02f);
+        Assert.Equal(level.player.engineForce, level.body.velocity.y);
+        Assert.True(level.player.jetParticle.activeSelf);
+        Host.Mouse(0, false);
+        Host.Frame(0.02f);
+        Assert.False(level.player.jetParticle.activeSelf);
+    }
+
     [Theory]
     [InlineData(99, AchievementsLeaderboard.AchievType.JUMP_100)]
     [InlineData(499, AchievementsLeaderboard.AchievType.JUMP_500)]

@@ -236,6 +236,7 @@ public class LevelScene
         player.minSpecialIdleInvokeTime = 2;
         player.maxSpecialIdleInvokeTime = 4;
         player.jetParticle = Parts.Object("Jet", player);
+        player.jetParticle.SetActive(false);
         player.animDead = Parts.Object("DeadAnim", player);
         player.floorMat = new PhysicsMaterial2D();
         player.deadBodyRigids = new Rigidbody2D[0];

@@ -208,6 +208,7 @@ public class ObjectTests : GameTest
         level.Touch(mine);
         Assert.True(level.settings.isDead);
         Assert.True(mine.effectsParent.activeSelf);
+        Assert.True(Host.IsStopped(mine.anim));
         Assert.False(mine.anim.gameObject.activeSelf);
         Assert.False(mine.sr.enabled);
         Host.Run(0.6f);

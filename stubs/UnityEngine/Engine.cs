@@ -32,13 +32,12 @@ namespace UnityEngine
 
     public static class Application
     {
-        internal static bool mobile;
         internal static bool quitRequested;
         internal static readonly List<string> openedUrls = new List<string>();
         internal static string dataPath;
 
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isMobilePlatform { get { return mobile; } }
+        public static bool isMobilePlatform { get { return false; } }
         public static string persistentDataPath { get { return dataPath; } }
 
         public static void Quit()
@@ -62,9 +61,9 @@ namespace UnityEngine
         public const int NeverSleep = -1;
     }
 
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {

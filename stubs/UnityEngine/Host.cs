@@ -22,7 +22,7 @@ namespace StandIn
             UnityEngine.Input.Reset();
             SetScreen(1334, 750);
             Screen.sleepTimeout = 0;
-            Application.quitRequested = Application.mobile = false;
+            Application.quitRequested = false;
             Application.openedUrls.Clear();
             Application.targetFrameRate = -1;
             Application.dataPath = Path.Combine(Path.GetTempPath(), "StandInData");
@@ -78,15 +78,11 @@ namespace StandIn
             UnityEngine.Input.releaseAfterFrame[button] = true;
         }
 
-        public static void MousePosition(Vector3 position) { UnityEngine.Input.mousePosition = position; }
-
         /// <summary>A key that goes down in the next frame.</summary>
         public static void PressKey(KeyCode key) { UnityEngine.Input.nextKeys.Add(key); }
 
         /// <summary>The touches of the next frame.</summary>
         public static void Touches(params Touch[] touches) { UnityEngine.Input.nextTouches = touches; }
-
-        public static void MobilePlatform(bool mobile) { Application.mobile = mobile; }
 
         public static string PersistentDataPath { get { return Application.dataPath; } set { Application.dataPath = value; } }
 
