@@ -463,10 +463,16 @@ public class GameplayTests : GameTest
     public void G6_PauseKeepsTheTimeScaleAndIsIgnoredAtTheEndOrWhenDead()
     {
         LevelScene level = Running();
+        MovingElementMenu panel = level.menu.GetComponentsInChildren<MovingElementMenu>()[0];
         Time.timeScale = 0.5f;
         level.settings.pauseGame();
         level.settings.pauseGame();
         Assert.Equal(0.5f, Time.timeScale);
+        // The menu was still sliding in: it is put in place at once and slides out again.
+        Assert.Equal(0f, panel.transform.localPosition.y);
+        Assert.True(panel.isElemMoving());
+        Host.Run(0.5f);
+        Assert.Equal(10f, panel.transform.localPosition.y, 1);
 
         level.settings.isEnd = true;
         level.settings.pauseGame();

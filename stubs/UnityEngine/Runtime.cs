@@ -64,7 +64,7 @@ namespace UnityEngine
             for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 list.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(m => m.Name == name && m.GetParameters().Length <= 1 && !list.Any(o => o.GetBaseDefinition() == m.GetBaseDefinition())));
+                    .Where(m => m.Name == name && m.GetParameters().Length <= 1));
                 if (list.Count > 0) break;
             }
             return methods[(type, name)] = list.ToArray();
