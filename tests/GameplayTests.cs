@@ -8,20 +8,6 @@ using Xunit;
 /// <summary>Jobs G1 to G10: gameplay, on the shared level scene.</summary>
 public class GameplayTests : GameTest
 {
-    static LevelScene FreshStart()
-    {
-        PlayerPrefs.SetInt("LoadType", 1);
-        return LevelScene.Load();
-    }
-
-    /// <summary>A fresh start whose automatic run to the camera is over.</summary>
-    static LevelScene Running()
-    {
-        LevelScene level = FreshStart();
-        level.Travel(1);
-        return level;
-    }
-
     static bool Reported(AchievementsLeaderboard.AchievType type)
     {
         return PlayGamesPlatform.Instance.Progress.ContainsKey(LevelScene.Id(type));
@@ -47,7 +33,7 @@ public class GameplayTests : GameTest
     public void G1_AFreshStartTakesTheFragmentsParamsAndStartsAtTheBeginning()
     {
         PlayerPrefs.SetInt("World1_Level1CollectedCells", 5);
-        LevelScene level = FreshStart();
+        LevelScene level = LevelScene.FreshStart();
         GameParams p = level.settings.gameParams;
         Assert.NotSame(level.prefab.levelParams, p);
         Assert.Same(level.Fragment.levelParams, p);
@@ -87,7 +73,7 @@ public class GameplayTests : GameTest
         PlayerPrefs.SetInt("CurrentWorld", world);
         PlayerPrefs.SetInt("CurrentLevel", levelId);
         PlayerPrefs.SetInt("MusicEnabled", musicOn ? 1 : 0);
-        LevelScene level = FreshStart();
+        LevelScene level = LevelScene.FreshStart();
         AudioSource[][] music = { level.settings.world1Music, level.settings.world2Music, level.settings.world3Music };
         for (int w = 0; w < 3; w++)
         {
@@ -103,7 +89,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G2_ThePlayerRunsAtTheGameSpeedCountsDistanceAndJumpsOnAClick()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         Assert.Equal(4f, level.body.velocity.x);
         Assert.True(level.player.grounded);
         Assert.InRange(level.player.currentDistance, 3, 4);
@@ -119,7 +105,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G2_SingleAndDoubleJumpAndTheJumpMultipliers()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         float x = level.body.transform.position.x;
         Assert.Equal(74f, JumpSpeed(level), 3);
         level.Place(x, 2);
@@ -142,7 +128,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G2_TheJetpackThrustsWhileTheButtonIsHeld()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         level.player.setJetpack();
         Host.Mouse(0, true);
         Host.Frame(0.02f);
@@ -161,7 +147,7 @@ public class GameplayTests : GameTest
     [InlineData(999, AchievementsLeaderboard.AchievType.JUMP_1000)]
     public void G2_GlobalJumpsReportTheirAchievements(int before, AchievementsLeaderboard.AchievType type)
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         PlayerPrefs.SetInt("jumpsGlobalCount", before - 1);
         JumpSpeed(level);
         Assert.False(Reported(type));
@@ -173,7 +159,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G2_AMiddleClickDropsThroughAPlatformButNeverThroughTheFloor()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         Land(level, 10, 4);
         Assert.True(level.settings.WasUp);
         JumpSpeed(level);
@@ -198,7 +184,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G2_InputHelperTurnsTouchesIntoTapsJumpCancelsAndDownSwipes()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         Land(level, 10, 4);
         Host.Touches(new Touch { position = new Vector2(300, 300), phase = TouchPhase.Began });
         Host.Frame(0.02f);
@@ -220,7 +206,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G3_ACellCountsOnTheHudAndAShieldStartsAndEnds()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         CollectableElement cell = LevelScene.Collectable(CollectableElement.ElementType.ET_DEFAULT, 8, 1);
         CollectableElement shield = LevelScene.Collectable(CollectableElement.ElementType.ET_SHIELD, 9, 1);
         Host.Frame(0.02f);
@@ -248,7 +234,7 @@ public class GameplayTests : GameTest
     [InlineData(CollectableElement.ElementType.ET_SMALLJUMP, 2.8f)]
     public void G3_EachPowerUpStartsAndEndsAfterItsDuration(CollectableElement.ElementType type, float duration)
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         CollectableElement item = LevelScene.Collectable(type, 8, 1);
         Host.Frame(0.02f);
         level.Touch(item);
@@ -274,7 +260,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G3_TheMagnetPullsCellsWithinFiveUnitsAndPuzzlePiecesAreSaved()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         float x = level.body.transform.position.x;
         CollectableElement near = LevelScene.Collectable(CollectableElement.ElementType.ET_DEFAULT, x + 4, 0.5f);
         CollectableElement far = LevelScene.Collectable(CollectableElement.ElementType.ET_DEFAULT, x + 6, 0.5f);
@@ -305,7 +291,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G4_AnObstacleKillsTheDeathSequenceRunsAndTheSceneReloads()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         PlayerDeadFall spikes = Parts.Hazard("Spikes", null, 8, 0.5f, PlayerDeadFall.DeadType.DT_OBSTACLE);
         Host.Frame(0.02f);
         level.Touch(spikes);
@@ -332,7 +318,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G4_AShieldAbsorbsAllButAFallAndATriggerOnlySendsOnPlayerHit()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         PlayerDeadFall spikes = Parts.Hazard("Spikes", null, 8, 0.5f, PlayerDeadFall.DeadType.DT_OBSTACLE);
         PlayerDeadFall pit = Parts.Hazard("Pit", null, 9, -3, PlayerDeadFall.DeadType.DT_FALL);
         PlayerDeadFall mine = Parts.Hazard("Mine", null, 10, 0.5f, PlayerDeadFall.DeadType.DT_TRIGGER);
@@ -364,7 +350,7 @@ public class GameplayTests : GameTest
     [InlineData(299, AchievementsLeaderboard.AchievType.DIE_300)]
     public void G4_DeathsReportTheirAchievementsAtTheirCounts(int before, AchievementsLeaderboard.AchievType type)
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         PlayerPrefs.SetInt("GlobalDiedTimes", before);
         level.controller.playerIsDead(PlayerDeadFall.DeadType.DT_FALL);
         Assert.True(Reported(type));
@@ -375,7 +361,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G4_TheDeathMenuShowsTheRunRevivesWithProtectionAndRestarts()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         Vector3 ground = level.body.transform.position;
         level.Travel(0.6f);
         Vector3 grounded = level.body.transform.position;
@@ -410,7 +396,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G5_ACheckpointSavesTheProgressAndTheLevelResumesThere()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         Checkpoint checkpoint = level.Fragment.GetComponentsInChildren<Checkpoint>()[0];
         Assert.Same(checkpoint.checkpointDeactivated, checkpoint.sr.sprite);
         level.settings.CollectedElementsType0 = 3;
@@ -438,7 +424,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G6_PauseFreezesTheGameShowsTheMenuAndResumes()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         MovingElementMenu panel = level.menu.GetComponentsInChildren<MovingElementMenu>()[0];
         level.player.PauseGame();
         Assert.Equal(0f, Time.timeScale);
@@ -462,7 +448,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G6_PauseKeepsTheTimeScaleAndIsIgnoredAtTheEndOrWhenDead()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         MovingElementMenu panel = level.menu.GetComponentsInChildren<MovingElementMenu>()[0];
         Time.timeScale = 0.5f;
         level.settings.pauseGame();
@@ -486,7 +472,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G6_TheInGameMenuReturnsToTheMenuOrRestartsTheLevel()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         PlayerPrefs.SetInt("World1_Level1_CurrentCheckpoint", 1);
         level.menu.restartLevel();
         Assert.Equal(0, PlayerPrefs.GetInt("World1_Level1_CurrentCheckpoint", -1));
@@ -509,7 +495,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G7_PassingTheEndOpensTheEndMenuWhichScoresAndMovesOn()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         while (!level.settings.isEnd) level.Travel(0.02f);
         Assert.InRange(level.body.transform.position.x, 50, 50.2f);
         Assert.True(level.player.isAutoMoving);
@@ -543,7 +529,7 @@ public class GameplayTests : GameTest
     {
         PlayerPrefs.SetInt("World1_Level1LevelFinished_achiev", 1);
         PlayerPrefs.SetInt("MenuSelectedLevelW1L1Dots", 3);
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         level.settings.CollectedElementsType0 = 20;
         level.settings.showEndLevelMenu();
         Achievement[] scored = level.settings.gameParams.achievements;
@@ -556,7 +542,7 @@ public class GameplayTests : GameTest
     {
         PlayerPrefs.SetInt("CurrentLevel", 10);
         for (int l = 1; l <= 9; l++) PlayerPrefs.SetInt("MenuSelectedLevelW1L" + l + "Dots", 3);
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         level.settings.CollectedElementsType0 = 20;
         level.settings.showEndLevelMenu();
         Assert.Equal(1, PlayerPrefs.GetInt("MenuSelectedWorldStatus2", 0));
@@ -576,7 +562,7 @@ public class GameplayTests : GameTest
     public void G7_TheBonusLevelEndsItsWorldWithAnExtra()
     {
         PlayerPrefs.SetInt("CurrentLevel", 11);
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         level.settings.showEndLevelMenu();
         Assert.Equal(1, PlayerPrefs.GetInt("Bonus1Status", 0));
         Assert.Equal(1, PlayerPrefs.GetInt("ExtrasElement0", 0));
@@ -594,7 +580,7 @@ public class GameplayTests : GameTest
         PlayerPrefs.SetInt("CurrentWorld", world);
         PlayerPrefs.SetInt("CurrentLevel", levelId);
         PlayerPrefs.SetInt("Intro" + (world + 1), introSeen);
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         level.settings.showEndLevelMenu();
         level.menu.returnToGame();
         Host.Run(3.1f);
@@ -606,7 +592,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G8_ATeleportLeadsToASpecialLevelAndADeathThereReturnsAlive()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         TeleportTrigger teleport = Parts.Add<TeleportTrigger>("Teleport");
         teleport.enterPosition = Parts.Object("Return", null, 30, 0.5f).transform;
         Host.Frame(0.02f);
@@ -635,7 +621,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G9_TheCameraEasesToItsOffsetFollowsAndBrakesOnDeath()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         level.Travel(3);
         Assert.True(level.follow.getToTarget);
         level.Travel(1);
@@ -685,7 +671,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G10_TheLevelStreamsItsFragmentsAsTheCameraPasses()
     {
-        LevelScene level = FreshStart();
+        LevelScene level = LevelScene.FreshStart();
         FragmentInfo first = level.Fragment;
         level.creator.enableLevelController();
         Host.Frame(0.02f);
@@ -705,7 +691,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G10_TheBackgroundScrollsRecyclesAndSlowsToAStop()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         BackgroundScroller hills = level.settings.gameParams.background.GetComponentsInChildren<BackgroundScroller>()[0];
         ElementSize[] parts = hills.scrollingElements;
         float start = hills.movingPoint.localPosition.x;
@@ -724,7 +710,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void G10_TheRandomBackgroundNeverRepeatsAnElementInARow()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         BackgroundScrollerRandomOffset clouds = Parts.Add<BackgroundScrollerRandomOffset>("Clouds", level.camera);
         clouds.movingPoint = Parts.Object("MovingPoint", clouds).transform;
         clouds.scrollingElements = new ElementSize[2];

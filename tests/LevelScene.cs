@@ -95,6 +95,21 @@ public class LevelScene
         return scene;
     }
 
+    /// <summary>A fresh start (LoadType 1) of the saved level.</summary>
+    public static LevelScene FreshStart()
+    {
+        PlayerPrefs.SetInt("LoadType", 1);
+        return Load();
+    }
+
+    /// <summary>A fresh start whose automatic run to the camera is over.</summary>
+    public static LevelScene Running()
+    {
+        LevelScene level = FreshStart();
+        level.Travel(1);
+        return level;
+    }
+
     /// <summary>Reloads the level scene as the game asks for it, and runs the new scene's first frame.</summary>
     public static LevelScene Reload()
     {

@@ -8,8 +8,6 @@ using Xunit;
 /// <summary>Jobs M1 to M10: menus and scene flow, on the start's scenes where it has them.</summary>
 public class MenuTests : GameTest
 {
-    static T Add<T>(string name) where T : Component { return new GameObject(name).AddComponent<T>(); }
-
     static string Scene { get { return SceneManager.GetActiveScene().name; } }
 
     static void Build(string scene) { Host.Build(scene, () => Scenes.Build(scene)); }
@@ -304,31 +302,31 @@ public class MenuTests : GameTest
         ExtrasElement[] elements = new ExtrasElement[2];
         Host.Build("Menu", () =>
         {
-            menu[0] = Add<ExtrasMenu>("Extras");
+            menu[0] = Parts.Add<ExtrasMenu>("Extras");
             menu[0].wallpapers = new GameObject("Wallpapers");
             menu[0].sketches = new GameObject("Sketches");
-            menu[0].click = Add<AudioSource>("Click");
-            menu[0].infoText = Add<Text>("Info");
+            menu[0].click = Parts.Add<AudioSource>("Click");
+            menu[0].infoText = Parts.Add<Text>("Info");
             menu[0].infoText.enabled = false;
-            show[0] = Add<ExtrasShowImage>("Show");
+            show[0] = Parts.Add<ExtrasShowImage>("Show");
             show[0].showImageObj = new GameObject("ShowImage");
             show[0].showImageObj.SetActive(false);
             show[0].sketchSaveObj = new[] { new GameObject("Save") };
             show[0].textures = new[] { Host.CreateSprite(64, 32), Host.CreateSprite(64, 32) };
             show[0].texturesSketches = new[] { Host.CreateSprite(16, 16), Host.CreateSprite(16, 16) };
-            show[0].currentImage = Add<Image>("Current");
+            show[0].currentImage = Parts.Add<Image>("Current");
             for (int i = 0; i < 2; i++)
             {
-                elements[i] = Add<ExtrasElement>("Extra" + i);
+                elements[i] = Parts.Add<ExtrasElement>("Extra" + i);
                 elements[i].index = i;
                 elements[i].showImage = show[0];
                 elements[i].extras = menu[0];
                 elements[i].click = menu[0].click;
                 elements[i].lockImage = new GameObject("Lock" + i);
-                elements[i].wallpaperMini = Add<Image>("Mini" + i);
+                elements[i].wallpaperMini = Parts.Add<Image>("Mini" + i);
                 elements[i].toUnlockText = "FINISH BONUS LEVEL " + (i + 1);
             }
-            elements[1].puzzleText = Add<Text>("Puzzle");
+            elements[1].puzzleText = Parts.Add<Text>("Puzzle");
         });
         Host.Frame(0.02f);
         return elements;
@@ -402,12 +400,12 @@ public class MenuTests : GameTest
         MenuPanelController carousel = null;
         Host.Build("Worlds", () =>
         {
-            carousel = Add<MenuPanelController>("Strip");
+            carousel = Parts.Add<MenuPanelController>("Strip");
             carousel.moveSpeed = 5000;
             GameObject[] panels = new GameObject[3];
             for (int i = 0; i < 3; i++)
             {
-                panels[i] = Add<MenuPanelElement>("Panel" + i).gameObject;
+                panels[i] = Parts.Add<MenuPanelElement>("Panel" + i).gameObject;
                 panels[i].transform.SetParent(carousel.transform);
                 panels[i].transform.localPosition = new Vector2((i - 1) * 1000, 0);
                 panels[i].GetComponent<MenuPanelElement>().localOffset = new Vector2(0, 50);
@@ -418,7 +416,7 @@ public class MenuTests : GameTest
             carousel.worlds = new WorldElement[4];
             for (int w = 0; w < 4; w++)
                 carousel.worlds[w] = new WorldElement { worldObj = new GameObject("World" + (w + 1)), worldScene = "Middle" + (w + 1) };
-            drag[0] = Add<PanelsMenu>("Drag");
+            drag[0] = Parts.Add<PanelsMenu>("Drag");
             drag[0].panelControl = carousel;
             drag[0].main = new GameObject("Main");
         });
@@ -499,14 +497,14 @@ public class MenuTests : GameTest
         MiddleSceneController middle = null;
         Host.Build("Middle2", () =>
         {
-            middle = Add<MiddleSceneController>("Middle");
+            middle = Parts.Add<MiddleSceneController>("Middle");
             middle.world = 2;
             middle.elements = new MiddleSceneElement[3];
             for (int i = 0; i < 3; i++)
             {
-                MiddleSceneElement e = middle.elements[i] = Add<MiddleSceneElement>("Level" + (i + 1));
+                MiddleSceneElement e = middle.elements[i] = Parts.Add<MiddleSceneElement>("Level" + (i + 1));
                 e.stars = new[] { new GameObject("Star1"), new GameObject("Star2"), new GameObject("Star3") };
-                e.button = Add<Button>("Button" + (i + 1));
+                e.button = Parts.Add<Button>("Button" + (i + 1));
                 e.button.interactable = false;
                 e.levelIndex = i + 1;
                 e.levelName = "World2_Level" + (i + 1);
@@ -571,10 +569,10 @@ public class MenuTests : GameTest
         CutSceneMenu cutscene = null;
         Host.Build("cutscene4", () =>
         {
-            cutscene = Add<CutSceneMenu>("CutScene");
+            cutscene = Parts.Add<CutSceneMenu>("CutScene");
             cutscene.cutSceneIndex = 3;
             cutscene.loadTime = 60;
-            cutscene.audioClick = Add<AudioSource>("Click");
+            cutscene.audioClick = Parts.Add<AudioSource>("Click");
         });
         Host.Frame(0.02f);
         cutscene.onClick();
@@ -603,7 +601,7 @@ public class MenuTests : GameTest
     public void M10_WithoutResetTimeScaleTheImageBlinks()
     {
         Image image = null;
-        Host.Build("Loading", () => image = Add<TextBlinking>("Loading").GetComponent<Image>());
+        Host.Build("Loading", () => image = Parts.Add<TextBlinking>("Loading").GetComponent<Image>());
         Host.Run(0.3f, 0.1f);
         Assert.Equal(0.3f, image.color.a, 3);
         Host.Run(0.9f, 0.1f);

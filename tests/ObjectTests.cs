@@ -7,14 +7,6 @@ using Xunit;
 /// <summary>Jobs O1 to O7: level objects, on the shared level scene where they need the game.</summary>
 public class ObjectTests : GameTest
 {
-    static LevelScene Running()
-    {
-        PlayerPrefs.SetInt("LoadType", 1);
-        LevelScene level = LevelScene.Load();
-        level.Travel(1);
-        return level;
-    }
-
     static Camera BuildCamera(string scene)
     {
         Camera camera = null;
@@ -144,7 +136,7 @@ public class ObjectTests : GameTest
     [Fact]
     public void O2_ALaserChargesFiresAndKillsThePlayerInItsRay()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         Laser laser = BuildLaser(level.body.transform.position.x + 4);
         Host.Frame(0.02f);
         for (int f = 0; f < 100 && !laser.laserLoad.GetComponent<SpriteRenderer>().enabled; f++) Host.Frame(0.02f);
@@ -164,7 +156,7 @@ public class ObjectTests : GameTest
     [Fact]
     public void O2_TheBeamSparesAProtectedPlayerAndAGravityChangeResetsIt()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         level.settings.isAfterDeadProtectionActive = true;
         Laser laser = BuildLaser(level.body.transform.position.x + 4);
         for (int f = 0; f < 100 && !laser.laserElements[0].enabled; f++) Host.Frame(0.02f);
@@ -184,7 +176,7 @@ public class ObjectTests : GameTest
     [Fact]
     public void O3_MinesExplodeOnThePlayerAndABouncingMineIsThrownAtIt()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         float x = level.body.transform.position.x;
         PlayerDeadFall hazard = Parts.Hazard("Landmine", null, x + 2, 0.5f, PlayerDeadFall.DeadType.DT_OBSTACLE);
         Landmine mine = hazard.gameObject.AddComponent<Landmine>();
@@ -256,7 +248,7 @@ public class ObjectTests : GameTest
     [Fact]
     public void O3_SawsSpinWithTheGameSpeedAndMoversShuttleBetweenTheirPoints()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         SawStatic saw = Parts.Add<SawStatic>("Saw");
         saw.rotSpeed = 90;
         level.settings.GameSpeedMultiplier = 0.5f;
@@ -280,7 +272,7 @@ public class ObjectTests : GameTest
     [Fact]
     public void O4_AButtonCallsItsListenersAndTheBridgeSwingsToItsAngle()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         PlayerDeadFall trigger = Parts.Hazard("Button", null, 8, 0.5f, PlayerDeadFall.DeadType.DT_TRIGGER);
         ButtonBase button = trigger.gameObject.AddComponent<ButtonBase>();
         button.sr = trigger.gameObject.AddComponent<SpriteRenderer>();
@@ -317,7 +309,7 @@ public class ObjectTests : GameTest
     [Fact]
     public void O4_APlatformTurnsSolidUnderThePlayerPushesItDownWhileSinkingAndTurnsBack()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         BoxCollider2D box = Parts.Box("Platform", null, 0, 3, 4, 0.5f, LevelScene.UpperLayer);
         box.isTrigger = true;
         PlatformControl control = Parts.Add<PlatformControl>("Control", box);
@@ -345,7 +337,7 @@ public class ObjectTests : GameTest
     [Fact]
     public void O4_ADestructiblePlatformCollapsesFrameByFrameUnderAGroundedPlayer()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         DestructablePlatform platform = Parts.Add<SpriteRenderer>("Crumbling").gameObject.AddComponent<DestructablePlatform>();
         platform.platformCollider = Parts.Box("Box", platform, 0, 0, 2, 0.5f, LevelScene.UpperLayer);
         platform.platformCollider.isTrigger = true;
@@ -375,7 +367,7 @@ public class ObjectTests : GameTest
     [Fact]
     public void O5_ABrokenShieldsPiecesFlyAndAreResetAfterThreeSeconds()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         ShieldDestroyedController shield = level.player.shieldDestroy;
         Transform piece = shield.destroyedElements[0];
         Vector3 home = piece.localPosition;
@@ -396,7 +388,7 @@ public class ObjectTests : GameTest
     [Fact]
     public void O5_DeadPartsAreShownOnDeathAndDrawnBackOnRevive()
     {
-        LevelScene level = Running();
+        LevelScene level = LevelScene.Running();
         DeadPartsController parts = level.player.deadController;
         Vector3 home = parts.fragments[1].localPosition;
         level.controller.playerIsDead(PlayerDeadFall.DeadType.DT_OBSTACLE);
