@@ -113,7 +113,7 @@ namespace UnityEngine
         /// <summary>The live, active, enabled colliders on the mask's layers.</summary>
         static IEnumerable<Collider2D> Colliders(int layerMask)
         {
-            return Runtime.sceneObjects.ToList().Where(g => g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0)
+            return Runtime.sceneObjects.Where(g => g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0)
                 .SelectMany(g => g.ComponentsOf<Collider2D>()).Where(c => c.enabled);
         }
 
