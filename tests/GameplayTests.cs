@@ -201,6 +201,20 @@ public class GameplayTests : GameTest
         Assert.True(level.player.floorCollider.isTrigger);
     }
 
+    [Fact]
+    public void G2_OnAMobilePlatformATapJumpsOnlyWithTapStatusOne()
+    {
+        LevelScene level = LevelScene.Running();
+        Host.MobilePlatform = true;
+        level.player.tapped(new Vector2(300, 300));
+        Host.Frame(0.02f);
+        Assert.Equal(0, level.settings.JumpsCount);
+        Host.Touches(new Touch { position = new Vector2(300, 300), phase = TouchPhase.Began });
+        Host.Frame(0.02f);
+        Host.Frame(0.02f);
+        Assert.Equal(1, level.settings.JumpsCount);
+    }
+
     // ---- G3 collectables and power-ups ----
 
     [Fact]
@@ -272,12 +286,17 @@ public class GameplayTests : GameTest
         PuzzleElement piece = Parts.Add<PuzzleElement>("Puzzle");
         piece.puzzleIndex = 3;
         piece.collectEffect = Parts.Add<ParticleSystem>("Effect", piece);
+        ParticleSystem effect = piece.collectEffect;
+        Host.SetDuration(effect, 0.5f);
         Host.Frame(0.02f);
         level.Touch(piece);
         Host.Frame(0.02f);
         Assert.Equal(1, PlayerPrefs.GetInt("Puzzle3", 0));
         Assert.Equal(1, PlayerPrefs.GetInt("PuzzleCount", 0));
         Assert.True(piece == null);
+        Assert.True(effect != null);
+        Host.Run(0.4f);
+        Assert.True(effect == null);
 
         PuzzleElement again = Parts.Add<PuzzleElement>("Puzzle");
         again.puzzleIndex = 3;

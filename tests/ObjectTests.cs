@@ -486,11 +486,33 @@ public class ObjectTests : GameTest
     }
 
     [Fact]
+    public void O6_AHitSoundPlaysAgainOnALaterHitOnceItHasEnded()
+    {
+        SoundOnTagHit crate = null;
+        BoxCollider2D ground = null;
+        Host.Build("Audio", () =>
+        {
+            crate = Parts.Add<SoundOnTagHit>("Crate");
+            crate.onHitSound = Parts.Sound("Thud", crate);
+            crate.onHitSound.clip = Host.CreateClip("Thud", 0.5f);
+            ground = Parts.Box("Ground", null, 0, 0, 5, 1, 0);
+            ground.tag = "LevelCollider";
+        });
+        crate.SendMessage("OnCollisionEnter2D", Host.Collision(ground));
+        Host.Run(0.2f);
+        crate.SendMessage("OnCollisionEnter2D", Host.Collision(ground));
+        Host.Run(0.4f);
+        Assert.False(crate.onHitSound.isPlaying);
+        crate.SendMessage("OnCollisionEnter2D", Host.Collision(ground));
+        Assert.True(crate.onHitSound.isPlaying);
+    }
+
+    [Fact]
     public void O6_TheAudioControllerPausesAmbientAndSoundsAndHandsOutLoadedClips()
     {
         AudioController audio = null;
         AudioSource button = null;
-        AudioClip jump = Host.CreateClip("Jump"), fromFile = Host.CreateClip("Jump");
+        AudioClip jump = Host.CreateClip("Jump", 1), fromFile = Host.CreateClip("Jump", 1);
         Host.Build("Audio", () =>
         {
             audio = Parts.Add<AudioController>("Audio");

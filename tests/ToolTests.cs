@@ -402,11 +402,12 @@ public class ToolTests : GameTest
         File.WriteAllBytes(Path.Combine(data, "Ambient", "Forest.wav"), new byte[] { 1, 2 });
         AudioController audio = null;
         AudioSource jumpSource = null;
-        AudioClip jump = Host.CreateClip("Jump"), land = Host.CreateClip("Land");
+        AudioClip jump = Host.CreateClip("Jump", 1), land = Host.CreateClip("Land", 1);
         string printed = Printed(() => Host.Build("World1_Level1", () =>
         {
             audio = Parts.Add<AudioController>("Audio");
             audio.ambient = Parts.Sound("Ambient", audio);
+            audio.ambient.loop = true;
             audio.specialAmbient = Parts.Sound("Special", audio);
             jumpSource = Parts.Sound("JumpSource", audio);
             audio.audioElements = new System.Collections.Generic.List<AudioElement> { new AudioElement(jump), new AudioElement(land) };

@@ -37,7 +37,7 @@ namespace UnityEngine
         internal static string dataPath;
 
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isMobilePlatform { get { return false; } }
+        public static bool isMobilePlatform { get; internal set; }
         public static string persistentDataPath { get { return dataPath; } }
 
         public static void Quit()

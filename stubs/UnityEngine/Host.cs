@@ -23,6 +23,7 @@ namespace StandIn
             SetScreen(1334, 750);
             Screen.sleepTimeout = 0;
             Application.quitRequested = false;
+            Application.isMobilePlatform = false;
             Application.openedUrls.Clear();
             Application.targetFrameRate = -1;
             Application.dataPath = Path.Combine(Path.GetTempPath(), "StandInData");
@@ -84,6 +85,8 @@ namespace StandIn
         /// <summary>The touches of the next frame.</summary>
         public static void Touches(params Touch[] touches) { UnityEngine.Input.nextTouches = touches; }
 
+        public static bool MobilePlatform { get { return Application.isMobilePlatform; } set { Application.isMobilePlatform = value; } }
+
         public static string PersistentDataPath { get { return Application.dataPath; } set { Application.dataPath = value; } }
 
         public static bool QuitRequested { get { return Application.quitRequested; } }
@@ -97,7 +100,7 @@ namespace StandIn
             return new Sprite { name = "Blank", texture = new Texture2D { name = "Blank", width = width, height = height } };
         }
 
-        public static AudioClip CreateClip(string name) { return new AudioClip { name = name, loadState = AudioDataLoadState.Loaded }; }
+        public static AudioClip CreateClip(string name, float length) { return new AudioClip { name = name, loadState = AudioDataLoadState.Loaded, length = length }; }
 
         /// <summary>The collision that a physics engine would hand to OnCollisionEnter2D.</summary>
         public static Collision2D Collision(Collider2D other) { return new Collision2D { other = other }; }
@@ -108,6 +111,8 @@ namespace StandIn
 
         /// <summary>The time that Simulate has stepped a particle system by.</summary>
         public static float SimulatedTime(ParticleSystem particles) { return particles.simulatedTime; }
+
+        public static void SetDuration(ParticleSystem particles, float seconds) { particles.duration = seconds; }
 
         public static void Seed(int seed) { UnityEngine.Random.generator = new System.Random(seed); }
     }

@@ -86,7 +86,7 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public float duration { get { return 5f; } }
+        public float duration { get; internal set; } = 5f;
         internal float simulatedTime;
 
         public void Play() { isPlaying = true; }
