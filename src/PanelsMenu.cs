@@ -39,6 +39,11 @@ public class PanelsMenu : MonoBehaviour {
     
     public void onDragEnd()
     { 
+        // Only a drag that began may end one.
+        if (!isDraging)
+        {
+            return;
+        }
         isDraging = false;
         panelControl.dragEnd();
     }

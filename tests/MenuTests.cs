@@ -465,6 +465,19 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void M7_ASwipeBegunMidSlideLeavesTheSlideAsItIs()
+    {
+        PlayerPrefs.SetInt("Kite_WorldMenuSelectedWorld", 1);
+        PanelsMenu[] drag = new PanelsMenu[1];
+        MenuPanelController carousel = BuildCarousel(drag);
+        Drag(drag[0], -200);
+        Drag(drag[0], -200);
+        Host.Run(0.5f);
+        Assert.Equal(2, carousel.currentWorld);
+        Assert.Equal(new[] { "World2", "World3", "World4" }, new[] { Shown(carousel.prevPanel), Shown(carousel.currentPanel), Shown(carousel.nextPanel) });
+    }
+
+    [Fact]
     public void M7_TheCarouselWrapsAroundAndAShortDragSnapsBack()
     {
         PlayerPrefs.SetInt("Kite_WorldMenuSelectedWorld", 3);
