@@ -426,6 +426,27 @@ public class ToolTests : GameTest
     }
 
     [Fact]
+    public void T6_ACallerWhoseSoundHasNoFileKeepsItsClip()
+    {
+        string data = Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "sounds-" + Guid.NewGuid());
+        Directory.CreateDirectory(Path.Combine(data, "Sounds"));
+        File.WriteAllBytes(Path.Combine(data, "Sounds", "Jump.ogg"), new byte[] { 1, 2, 3 });
+        AudioClip land = Host.CreateClip("Land", 1);
+        AudioSource landSource = null;
+        Host.Build("World1_Level1", () =>
+        {
+            AudioController audio = Parts.Add<AudioController>("Audio");
+            audio.ambient = Parts.Sound("Ambient", audio);
+            landSource = Parts.Sound("LandSource", audio);
+            landSource.clip = land;
+            audio.audioElements = new System.Collections.Generic.List<AudioElement> { new AudioElement(Host.CreateClip("Jump", 1)), new AudioElement(land) };
+            audio.audioCallers = new System.Collections.Generic.List<CallerSetter> { new CallerSetter(audio.audioElements[1], landSource, false) };
+        });
+        Directory.Delete(data, true);
+        Assert.Same(land, landSource.clip);
+    }
+
+    [Fact]
     public void T6_WithoutSoundFoldersNothingIsLoaded()
     {
         Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "no-sounds-" + Guid.NewGuid());

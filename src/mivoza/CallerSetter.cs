@@ -19,11 +19,11 @@ namespace mivoza
 
 	    /// <summary>
 	    /// Switches the source to clipFromFile, playing it if the source was playing or
-	    /// playAfterSet is true.
+	    /// playAfterSet is true; a source whose sound has no file keeps its clip.
 	    /// </summary>
 	    public void set()
 	    {
-	        if (elem.clip != null)
+	        if (elem.clipFromFile != null)
 	        {
 				bool isPlaying = false;
 				
