@@ -386,6 +386,19 @@ public class ObjectTests : GameTest
     }
 
     [Fact]
+    public void O5_AResetShieldEffectSitsOnThePlayerAgain()
+    {
+        LevelScene level = LevelScene.Running();
+        ShieldDestroyedController shield = level.player.shieldDestroy;
+        Vector3 home = shield.transform.localPosition;
+        level.settings.collectedShield = true;
+        Assert.True(level.settings.isShieldActive());
+        level.Travel(3.1f);
+        Assert.False(shield.isDestroyed);
+        Assert.Equal(home, shield.transform.localPosition);
+    }
+
+    [Fact]
     public void O5_DeadPartsAreShownOnDeathAndDrawnBackOnRevive()
     {
         LevelScene level = LevelScene.Running();

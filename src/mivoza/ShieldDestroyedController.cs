@@ -44,6 +44,7 @@ namespace mivoza
 		public GameObject destroyEffect;
 
 		private Transform parent;
+		private Vector3 localInitPosition;
 
 		// Use this for initialization
 		void Start()
@@ -56,8 +57,9 @@ namespace mivoza
 			destroyedElementsPack = new List<FallingShieldElement>();
 			destroyEffect.SetActive(false);
 			// Remembered because destroyShield detaches this object and instantReset must reattach
-			// it.
+			// it where it sat.
 			parent = transform.parent;
+			localInitPosition = transform.localPosition;
 		}
 
 
@@ -72,6 +74,7 @@ namespace mivoza
 			}
 			destroyEffect.SetActive(false);
 			transform.parent = parent;
+			transform.localPosition = localInitPosition;
 		}
 
 
