@@ -130,6 +130,19 @@ public class ToolTests : GameTest
     }
 
     [Fact]
+    public void T1_TheUpperRowKeepsItsPlaceAtAnyPixelScale()
+    {
+        LevelFragmentCreator creator = BuildFragmentCreator();
+        creator.pixelScale = 200;
+        creator.heightOffsetUpper = 2;
+        creator.upperPlatformSpriteOffset = 40;
+        creator.generateLevel();
+        Assert.Equal(2.2f, creator.upperParent.transform.localPosition.y, 4);
+        creator.UpdateLevel();
+        Assert.Equal(2.2f, creator.upperParent.transform.localPosition.y, 4);
+    }
+
+    [Fact]
     public void T1_TheGlobalControlerSetsEveryFragmentsOffsetsAndScales()
     {
         LevelFragmentGlobalControler global = null;

@@ -390,7 +390,7 @@ namespace mivoza{
 			upperParent.tag = "UpperElements";
 			upperParent.transform.SetParent(levelParent.transform);
 
-			float upperOffset = upperPlatformSpriteOffset / 100f;
+			float upperOffset = upperPlatformSpriteOffset * pixelSize;
 			upperParent.transform.localPosition = new Vector2(0f,heightOffsetUpper+upperOffset);
 			actX = 0;
 
