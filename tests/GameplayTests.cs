@@ -272,6 +272,22 @@ public class GameplayTests : GameTest
     }
 
     [Fact]
+    public void G3_SlowMotionWorksWithMusicOff()
+    {
+        PlayerPrefs.SetInt("MusicEnabled", 0);
+        LevelScene level = LevelScene.Running();
+        CollectableElement item = LevelScene.Collectable(CollectableElement.ElementType.ET_SLOWMOTION, 8, 1);
+        Host.Frame(0.02f);
+        level.Touch(item);
+        Host.Frame(0.02f);
+        Assert.True(item == null);
+        Assert.Equal(1, level.settings.CollectedPowerups);
+        Assert.Equal(0.5f, Time.timeScale);
+        Host.Run(7);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
     public void G3_TheMagnetPullsCellsWithinFiveUnitsAndPuzzlePiecesAreSaved()
     {
         LevelScene level = LevelScene.Running();

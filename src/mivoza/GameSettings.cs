@@ -265,11 +265,14 @@ namespace mivoza
         }
 
         /// <summary>
-        /// This uses current without checking for null. It throws if no track is active, for
-        /// example when music is disabled or before setMusic has run.
+        /// Re-pitches the current track; with music off there is no track to re-pitch.
         /// </summary>
         public void slowmotionMusic(bool set)
         {
+            if (current == null)
+            {
+                return;
+            }
             if(set)
             {
                 current.pitch = 0.5f;
