@@ -637,7 +637,7 @@ public class GameplayTests : GameTest
         Assert.Equal(new Vector3(1, -99.5f, 0), level.body.transform.position);
         Assert.Equal(-100f, level.camera.transform.position.y);
         level.Travel(1);
-        FragmentInfo specialFragment = level.Fragment;
+        FragmentInfo specialFragment = GameObject.FindGameObjectWithTag("SpecialFragment").GetComponent<FragmentInfo>();
         Assert.Equal(-100f, specialFragment.transform.position.y);
 
         level.Touch(specialFragment.transform.FindChild("Spikes"));
@@ -649,6 +649,31 @@ public class GameplayTests : GameTest
         Assert.Equal(0f, level.camera.transform.position.y);
         Assert.True(specialFragment == null);
         Assert.Equal(0, PlayerPrefs.GetInt("GlobalDiedTimes", 0));
+    }
+
+    [Fact]
+    public void G8_ASpecialLevelKeepsTheMainLevelsSettingsAndStreamsAnewOnTheNextVisit()
+    {
+        LevelScene level = LevelScene.Running();
+        GameParams main = level.settings.gameParams;
+        level.settings.CollectedElementsType0 = 3;
+        System.Action enter = () =>
+        {
+            TeleportTrigger teleport = Parts.Add<TeleportTrigger>("Teleport");
+            teleport.enterPosition = Parts.Object("Return", null, 30, 0.5f).transform;
+            Host.Frame(0.02f);
+            level.Touch(teleport);
+            Host.Frame(0.02f);
+        };
+        enter();
+        Assert.Same(main, level.settings.gameParams);
+        Assert.Equal(3, level.settings.CollectedElementsType0);
+        Assert.Equal(new Vector2(1, -99.5f), level.special.getPlayerStartPos());
+
+        level.Touch(GameObject.FindGameObjectWithTag("SpecialFragment").transform.FindChild("Spikes"));
+        Host.Frame(0.02f);
+        enter();
+        Assert.Equal(2, level.special.GetComponentsInChildren<FragmentInfo>().Length);
     }
 
     // ---- G9 camera ----

@@ -171,11 +171,13 @@ public class LevelScene
 
         prefab = BuildFragment("Fragment");
         FragmentInfo specialPrefab = BuildFragment("SpecialFragment");
+        specialPrefab.tag = "SpecialFragment";
         Parts.Hazard("Spikes", specialPrefab, 5, 0.5f, PlayerDeadFall.DeadType.DT_OBSTACLE);
         Host.Prefab(prefab.gameObject);
         Host.Prefab(specialPrefab.gameObject);
         creator = BuildCreator("Level", prefab, 0);
         special = BuildCreator("SpecialLevel", specialPrefab, -100);
+        special.isSpecialController = true;
         special.gameObject.SetActive(false);
 
         GameObject hud = Parts.Object("HUD", null);

@@ -201,7 +201,11 @@ namespace mivoza
 			//We create the first element ot the game
             GameObject fragm = Instantiate(((testSingleFragment)?testFragment:currentWorld.levels[currentWorld.selectedLevel].fragment.gameObject),new Vector2(startPosOffset,transform.position.y),Quaternion.identity);
             FragmentInfo li = fragm.GetComponent<FragmentInfo>();
-            setGameSettings(li);
+            // A special level's controller leaves the game's settings to the main level.
+            if (!isSpecialController)
+            {
+                setGameSettings(li);
+            }
             fragm.transform.parent = null;
             computeCameraSize();
             fragmentsList.Add(fragm.GetComponent<FragmentInfo>());
@@ -232,6 +236,8 @@ namespace mivoza
 				if (fInfo!=null)
 				Destroy(fInfo.gameObject);
 			}
+			fragmentsList.Clear();
+			currentToErase.Clear();
 			levelIndexCounter=1;
 			fragmentsList.Add(fragm.GetComponent<FragmentInfo>());
 			addFragment();
