@@ -749,6 +749,18 @@ public class GameplayTests : GameTest
     }
 
     [Fact]
+    public void G10_PastTheLastFragmentTheLevelDropsWhatIsBehindTheCamera()
+    {
+        LevelScene level = LevelScene.FreshStart();
+        FragmentInfo first = level.Fragment;
+        level.creator.enableLevelController();
+        level.camera.transform.position = new Vector3(10000, 0, -1);
+        Host.Run(0.5f);
+        Assert.True(first == null);
+        Assert.Empty(level.creator.GetComponentsInChildren<FragmentInfo>());
+    }
+
+    [Fact]
     public void G10_TheBackgroundScrollsRecyclesAndSlowsToAStop()
     {
         LevelScene level = LevelScene.Running();

@@ -255,8 +255,8 @@ namespace mivoza
 				
 			// Once the camera passes the x position of the oldest live fragment, that fragment is
 			// queued for removal and one new fragment is appended. This happens at most once per
-			// physics step.
-			if (Camera.main.transform.position.x-fragmentsList[0].transform.position.x>0)
+			// physics step; an empty list queues nothing.
+			if (fragmentsList.Count>0 && Camera.main.transform.position.x-fragmentsList[0].transform.position.x>0)
 			{
 				currentToErase.Add(fragmentsList[0]);
 				addFragment();
