@@ -19,10 +19,10 @@ public class MenuPanelElement : MonoBehaviour
 
         if(currentElement!=null)
         {
-            if (currentElement.worldObj != null)
+            if (currentElement.worldObj != null && currentElement.worldObj.transform.parent == transform)
             {
                 // The old world object is detached so it does not follow this slot when the slot
-                // moves.
+                // moves; one that another slot has taken since stays there.
                 currentElement.worldObj.transform.SetParent(null);
             }
         }

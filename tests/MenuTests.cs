@@ -395,7 +395,7 @@ public class MenuTests : GameTest
 
     // ---- M7 world carousel ----
 
-    static MenuPanelController BuildCarousel(PanelsMenu[] drag)
+    static MenuPanelController BuildCarousel(PanelsMenu[] drag, int worldCount = 4)
     {
         MenuPanelController carousel = null;
         Host.Build("Worlds", () =>
@@ -413,8 +413,8 @@ public class MenuTests : GameTest
             carousel.prevPanel = panels[0];
             carousel.currentPanel = panels[1];
             carousel.nextPanel = panels[2];
-            carousel.worlds = new WorldElement[4];
-            for (int w = 0; w < 4; w++)
+            carousel.worlds = new WorldElement[worldCount];
+            for (int w = 0; w < worldCount; w++)
                 carousel.worlds[w] = new WorldElement { worldObj = new GameObject("World" + (w + 1)), worldScene = "Middle" + (w + 1) };
             drag[0] = Parts.Add<PanelsMenu>("Drag");
             drag[0].panelControl = carousel;
@@ -500,6 +500,17 @@ public class MenuTests : GameTest
         Drag(drag[0], 300);
         Host.Run(0.5f);
         Assert.Equal(3, carousel.currentWorld);
+    }
+
+    [Fact]
+    public void M7_WithTwoWorldsASwipeKeepsTheShownWorldOnItsSlot()
+    {
+        PanelsMenu[] drag = new PanelsMenu[1];
+        MenuPanelController carousel = BuildCarousel(drag, 2);
+        Drag(drag[0], -200);
+        Host.Run(0.5f);
+        Assert.Equal(1, carousel.currentWorld);
+        Assert.Same(carousel.currentPanel.transform, carousel.worlds[1].worldObj.transform.parent);
     }
 
     // ---- M8 middle scene ----
