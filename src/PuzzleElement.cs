@@ -42,8 +42,7 @@ public class PuzzleElement : MonoBehaviour {
 
     void OnTriggerEnter2D(Collider2D other)
     {
-        // While the after-death protection is active, nothing is saved and no sound plays, but the
-        // effects and destruction below still run for any trigger.
+        // Only the player collects the piece; during the after-death protection it stays.
         if (other.tag == "Player" && !GameSettings.Instance.isAfterDeadProtectionActive)
         {
             string str = "Puzzle" + puzzleIndex.ToString();
@@ -60,25 +59,25 @@ public class PuzzleElement : MonoBehaviour {
                 hitSound.gameObject.transform.parent = null;
                 Destroy(hitSound.gameObject, 1f);
             }
-        }
 
-        if (collectEffect != null)
-        {
-            collectEffect.gameObject.SetActive(true);
-            collectEffect.transform.parent = null;
-            collectEffect.Play();
-            // The effect is unparented to survive the piece's destruction and is removed just
-            // before its duration ends.
-            Destroy(collectEffect.gameObject, collectEffect.duration - 0.1f);
-        }
+            if (collectEffect != null)
+            {
+                collectEffect.gameObject.SetActive(true);
+                collectEffect.transform.parent = null;
+                collectEffect.Play();
+                // The effect is unparented to survive the piece's destruction and is removed just
+                // before its duration ends.
+                Destroy(collectEffect.gameObject, collectEffect.duration - 0.1f);
+            }
 
-        if(collectAnim != null)
-        {
-            collectAnim.SetActive(true);
-            collectAnim.transform.parent = null;
-            Destroy(collectAnim, 0.12f);
-        }
+            if(collectAnim != null)
+            {
+                collectAnim.SetActive(true);
+                collectAnim.transform.parent = null;
+                Destroy(collectAnim, 0.12f);
+            }
 
-        Destroy(this.gameObject);
+            Destroy(this.gameObject);
+        }
     }
 }

@@ -305,6 +305,9 @@ public class GameplayTests : GameTest
         ParticleSystem effect = piece.collectEffect;
         Host.SetDuration(effect, 0.5f);
         Host.Frame(0.02f);
+        piece.SendMessage("OnTriggerEnter2D", Parts.Box("Crate", null, 8, 0, 1, 1, 0));
+        Host.Frame(0.02f);
+        Assert.True(piece != null);
         level.Touch(piece);
         Host.Frame(0.02f);
         Assert.Equal(1, PlayerPrefs.GetInt("Puzzle3", 0));
