@@ -22,6 +22,8 @@ public class AchievementsLeaderboard : MonoBehaviour {
 	public string leaderboardIOS;
 	
 	public static bool isLogged = false;
+	// Set once sign-in has been tried in this run; kept in memory, so every launch tries again.
+	public static bool socialLoginTry = false;
 
 	public string [] achievementsID;
 	public string [] achievementsID_ios;
@@ -228,20 +230,19 @@ public class AchievementsLeaderboard : MonoBehaviour {
 
 	void OnApplicationQuit () 
 	{
-		// Clearing the flag on quit lets the next launch try sign-in again.
-		PlayerPrefs.SetInt ("SocialLoginTry", 0);
+		// Clearing the flag on quit lets the next run try sign-in again.
+		socialLoginTry = false;
 	}
 	
 	public void initialize ()
 	{
 		if (gpActive) 
 		{
-			int loginTry = PlayerPrefs.GetInt ("SocialLoginTry", 0);
-			// The flag is stored in PlayerPrefs, so sign-in is tried only once per run, not on
-			// every initialize.
-			if (loginTry == 0) 
+			// The flag outlives scene loads, so sign-in is tried only once per run, not on every
+			// initialize.
+			if (!socialLoginTry) 
 			{
-				PlayerPrefs.SetInt ("SocialLoginTry", 1);
+				socialLoginTry = true;
 				tryLog ();
 			}
 

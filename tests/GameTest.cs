@@ -12,5 +12,6 @@ public abstract class GameTest
         Host.Reset();
         AchievementsLeaderboard.instance = null;
         AchievementsLeaderboard.isLogged = false;
+        AchievementsLeaderboard.socialLoginTry = false;
     }
 }

@@ -331,6 +331,7 @@ public class ToolTests : GameTest
         PlayerPrefs.SetInt("GlobalDiedTimes", 10);
         PlayerPrefs.SetInt("World1End", 1);
         PlayerPrefs.SetInt("GlobalCollectedCells", 642);
+        PlayerPrefs.SetInt("SocialLoginTry", 1); // as a run killed before its quit hook left it
         BuildMenu();
         Host.Frame(0.02f);
         PlayGamesPlatform games = PlayGamesPlatform.Instance;
@@ -351,12 +352,12 @@ public class ToolTests : GameTest
     {
         BuildMenu();
         Host.Frame(0.02f);
-        Assert.Equal(1, PlayerPrefs.GetInt("SocialLoginTry", 0));
+        Assert.True(AchievementsLeaderboard.socialLoginTry);
         BuildMenu();
         Host.Frame(0.02f);
         Assert.Equal(1, PlayGamesPlatform.Instance.SignIns);
         Application.Quit();
-        Assert.Equal(0, PlayerPrefs.GetInt("SocialLoginTry", 1));
+        Assert.False(AchievementsLeaderboard.socialLoginTry);
 
         AchievementsLeaderboard.instance.gpActive = false;
         AchievementsLeaderboard.instance.reportAchievement(AchievementsLeaderboard.AchievType.FIRST_LEVEL);
