@@ -32,6 +32,11 @@ namespace GooglePlayGames
 
         public ILocalUser localUser { get { return player; } }
 
+        /// <summary>Set by the host: sign-in answers only on AnswerSignIn, as the service answers over the network.</summary>
+        public bool SignInAnswersLater { get { return player.answerLater; } set { player.answerLater = value; } }
+
+        public void AnswerSignIn() { player.Answer(); }
+
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
             Progress[achievementID] = progress;
@@ -49,14 +54,24 @@ namespace GooglePlayGames
         class LocalPlayer : ILocalUser
         {
             internal int signIns;
+            internal bool answerLater;
+            Action<bool> pending;
 
             public bool authenticated { get; private set; }
 
             public void Authenticate(Action<bool> callback)
             {
                 signIns++;
+                pending = callback;
+                if (!answerLater) Answer();
+            }
+
+            internal void Answer()
+            {
+                Action<bool> callback = pending;
+                pending = null;
                 authenticated = true;
-                callback(true);
+                callback?.Invoke(true);
             }
         }
     }
