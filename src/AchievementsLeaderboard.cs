@@ -274,6 +274,8 @@ public class AchievementsLeaderboard : MonoBehaviour {
 			if (success) 
 			{
 				isLogged = true;
+				// A sign-in that answers later loads the earned achievements here.
+				tryGetDataFromCenter ();
 			} 
 			else 
 			{

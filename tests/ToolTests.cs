@@ -348,6 +348,18 @@ public class ToolTests : GameTest
     }
 
     [Fact]
+    public void T4_ASignInThatAnswersLaterStillLoadsTheEarnedAchievements()
+    {
+        PlayerPrefs.SetInt("World1End", 1);
+        PlayGamesPlatform.Activate().SignInAnswersLater = true;
+        BuildMenu();
+        Host.Frame(0.02f);
+        Assert.False(AchievementsLeaderboard.isLogged);
+        PlayGamesPlatform.Instance.AnswerSignIn();
+        Assert.Equal(new[] { "complete_world1" }, PlayGamesPlatform.Instance.Progress.Keys);
+    }
+
+    [Fact]
     public void T4_SignInIsTriedOnceARunAndNothingIsReportedWhileTheServiceIsOff()
     {
         BuildMenu();
