@@ -30,7 +30,7 @@ public class GreyTextOnClick : MonoBehaviour
 	public void OnClick()
 	{
 		
-		t.color = new Color(0,143f,255f,0.5f);
+		t.color = new Color(0,143f/255f,1f,0.5f);
         // A zero delay runs resetButton on a later frame, so the tint is visible only briefly.
         Invoke("resetButton", 0f);
 
