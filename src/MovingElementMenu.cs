@@ -94,6 +94,7 @@ public class MovingElementMenu : MonoBehaviour {
     public void move()
     {
         isMoving = true;
+        isOnPlace = false;
         lastTime = Time.realtimeSinceStartup ;
         if (useStartTimeForCompute == true)
         {
