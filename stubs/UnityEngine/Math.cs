@@ -212,6 +212,13 @@ namespace UnityEngine
             return from + (to - from) * t;
         }
 
+        /// <summary>The shortest signed turn from current to target, in degrees (-180 to 180).</summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float d = (target - current) % 360f;
+            return d > 180f ? d - 360f : (d < -180f ? d + 360f : d);
+        }
+
         public static float PingPong(float t, float length)
         {
             float period = length * 2;
