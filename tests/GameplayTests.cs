@@ -555,6 +555,9 @@ public class GameplayTests : GameTest
         Assert.True(level.menu.achievementsActive[1].gameObject.activeSelf);
         Assert.True(level.menu.particleEffects[2].activeSelf);
         Assert.False(level.menu.particleEffects[0].activeSelf);
+        level.menu.OnShowMenu(true);
+        Host.Run(2.5f);
+        Assert.True(level.menu.achievementsActive[2].gameObject.activeSelf);
 
         level.menu.returnToGame();
         Host.Run(3.1f);

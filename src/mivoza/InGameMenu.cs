@@ -164,9 +164,9 @@ namespace mivoza
 		 }
 
 
-		 // Restarts the reveal clock; currentIndex is not reset here, so a later call continues
-		 // from the row where the last sequence stopped.
+		 // Restarts the reveal clock and the reveal from the first row.
 		 timer = 0f;
+		 currentIndex = 0;
 	}
 	
 	/// <summary>
