@@ -179,9 +179,8 @@ namespace mivoza
 		 {
 		 	timer += Time.unscaledDeltaTime;
 		 	
-		 	// Each animated row fires during the 0.5–0.6 s window of its one-second slot; this may
-		 	// trigger on several frames in that window.
-		 	if (timer > 0.5f && timer < 0.6f)
+		 	// Each animated row fires once, on the frame its one-second slot passes 0.5 s.
+		 	if (timer > 0.5f && timer - Time.unscaledDeltaTime <= 0.5f)
 		 	{
 
 		 		if (animDots[currentIndex]!=0)
