@@ -258,7 +258,10 @@ public class ObjectTests : GameTest
         mover.targetMove = Parts.Object("To", mover, 2, 0).transform;
         mover.movingSpeed = 4;
         mover.rotSpeed = 45;
+        MovingRotElement spinner = Parts.Add<MovingRotElement>("Spinner");
+        spinner.rotSpeed = 45;
         Host.Run(1);
+        Assert.Equal(45f, spinner.transform.eulerAngles.z, 1);
         Assert.Equal(45f, saw.transform.eulerAngles.z, 1);
         Assert.Same(track.transform, mover.targetMove.parent);
         Assert.Equal(2f, mover.transform.position.x, 3);

@@ -37,8 +37,9 @@ public class MovingRotElement : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-        // Movement needs targetMove set, since currentTarget is only assigned from it.
-        if (isMoving)
+        // Movement needs targetMove set, since currentTarget is only assigned from it; without it
+        // the element only spins.
+        if (isMoving && targetMove != null)
         {
             Vector2 currentPos = new Vector2(0.0f, 0.0f);
 
