@@ -162,6 +162,11 @@ public class GameplayTests : GameTest
         LevelScene level = LevelScene.Running();
         Land(level, 10, 4);
         Assert.True(level.settings.WasUp);
+        Host.Click(2);
+        Host.Frame(0.02f);
+        level.Place(10, 3.4f);
+        Host.Frame(0.02f);
+        Assert.False(level.player.floorCollider.isTrigger);
         JumpSpeed(level);
         Land(level, 10, 4);
         Host.Click(2);

@@ -901,6 +901,11 @@ namespace mivoza
             }
             floorCollider.isTrigger = true;
             isFalling = true;
+            // A drop from the ground is measured from the platform it leaves.
+            if (grounded)
+            {
+                yJumpStart = floorCollider.transform.position.y;
+            }
             spriteRen.sortingOrder = 100;
             setCheckFalling();
         }
@@ -1202,9 +1207,8 @@ namespace mivoza
                             {
                                 singleJump = true;
                                 // Records the feet height at the first jump; a later drop-through
-                                // ends only once the feet are more than 0.5 units below this, so
-                                // dropping without a jump first compares against a stale or zero
-                                // height.
+                                // ends only once the feet are more than 0.5 units below this, or
+                                // below the platform that a drop from the ground leaves.
                                 yJumpStart = floorCollider.transform.position.y;
                                 anim.SetTrigger("jumpStart");
                             }
