@@ -698,6 +698,10 @@ public class GameplayTests : GameTest
         level.Travel(1);
         Assert.False(level.follow.getToTarget);
         Assert.Equal(level.body.transform.position.x + 2, level.camera.transform.position.x, 3);
+        level.follow.offsetX = -2;
+        level.follow.setGetToTarget(level.body.transform.position + new Vector3(5, 0, 0));
+        Host.Frame(0.02f);
+        Assert.True(level.follow.getToTarget);
 
         float x = level.camera.transform.position.x;
         level.controller.playerIsDead(PlayerDeadFall.DeadType.DT_OBSTACLE);

@@ -49,7 +49,7 @@ namespace mivoza
             else if (offsetX < 0)
             {
                 dir = -1;
-                tempOffset = Mathf.Abs(startPos.x - transform.position.x) + offsetX;
+                tempOffset = -Mathf.Abs(startPos.x - transform.position.x) + offsetX;
                 currentX = 0;
             }
             else
