@@ -275,6 +275,7 @@ public class ToolTests : GameTest
             sprite.sizeFromSprite = true;
             parent = Parts.Add<ElementSize>("Parent");
             parent.sizeFromChilds = true;
+            parent.offsetX = 1;
             for (int i = 0; i < 2; i++)
             {
                 ElementSize child = Parts.Add<SpriteRenderer>("Child" + i, parent).gameObject.AddComponent<ElementSize>();
@@ -287,16 +288,17 @@ public class ToolTests : GameTest
         Assert.Equal(new Vector2(0, 1), boxed.minPosition);
         Assert.Equal(2f, boxed.ElementWidth);
         Assert.Equal(2f, boxed.ElementHeight);
-        Assert.Equal(new Vector2(3, 2), boxed.getCenterPos());
-        Assert.Equal(new Vector3(2, 3, 0), boxed.getCorners()[0]);
+        Assert.Equal(new Vector2(3, 1), boxed.getCenterPos());
+        Assert.Equal(new Vector3(2, 2, 0), boxed.getCorners()[0]);
         Assert.False(boxed.GetComponentsInChildren<BoxCollider2D>()[0].enabled);
 
         Assert.Equal(5.12f, sprite.ElementWidth, 4);
         Assert.Equal(2.56f, sprite.ElementHeight, 4);
 
         Assert.Equal(new Vector2(4, 0.5f), parent.maxPosition);
-        Assert.Equal(new Vector2(-1, -0.5f), parent.minPosition);
-        Assert.Equal(5f, parent.ElementWidth);
+        Assert.Equal(new Vector2(2, 0.5f), parent.minPosition);
+        Assert.Equal(6f, parent.ElementWidth);
+        Assert.Equal(new Vector2(1, 0), parent.getCenterPos());
     }
 
     // ---- T3 logging ----

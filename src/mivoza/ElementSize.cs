@@ -58,10 +58,9 @@ namespace mivoza{
 		}
 		public Vector2 getCenterPos()
 		{
-			// Half the sum of both edge distances, kept positive by Abs, is added to the pivot
-			// position.
-			float w = (Mathf.Abs (minPosition.x + maxPosition.x))*0.5f;
-			float h = (Mathf.Abs (minPosition.y + maxPosition.y))*0.5f;
+			// Half the difference of the two edge distances is the centre's offset from the pivot.
+			float w = (maxPosition.x - minPosition.x)*0.5f;
+			float h = (maxPosition.y - minPosition.y)*0.5f;
 
 			return new Vector2(this.transform.position.x + w , this.transform.position.y + h);
 		}
@@ -71,8 +70,8 @@ namespace mivoza{
 		/// </summary>
 		public Vector3[] getCorners()
 		{
-			float w = (Mathf.Abs (minPosition.x + maxPosition.x))*0.5f;
-			float h = (Mathf.Abs (minPosition.y + maxPosition.y))*0.5f;
+			float w = (maxPosition.x - minPosition.x)*0.5f;
+			float h = (maxPosition.y - minPosition.y)*0.5f;
 
 			Vector3[] temp = new Vector3[8];
 			temp[0]=new Vector3(this.transform.position.x - (elementWidth*0.5f)+w, this.transform.position.y + (elementHeight*0.5f)+h, this.transform.position.z);
@@ -122,10 +121,11 @@ namespace mivoza{
 
 
 				maxPosition = new Vector2 (maxX, maxY);
-				// offsetX widens only the left side.
-				minPosition = new Vector2 (minX-offsetX, minY);
-				ElementWidth =  Mathf.Abs(maxPosition.x - minPosition.x);
-				ElementHeight = Mathf.Abs(maxPosition.y - minPosition.y);
+				// Distances from the pivot, as calculateBounds keeps them; offsetX widens only the
+				// left side, and the ElementWidth getter adds it.
+				minPosition = new Vector2 (offsetX-minX, -minY);
+				ElementWidth =  maxX - minX;
+				ElementHeight = maxPosition.y + minPosition.y;
 
 		}
 
