@@ -197,12 +197,14 @@ namespace mivoza
 
 
 	    /// <summary>
-	    /// Cancels any firing beam and restarts the charge cycle.
+	    /// Cancels any firing beam or charge and restarts the charge cycle.
 	    /// </summary>
 	    public void onGravityChange()
 	    {
 	        timer = 0.0f;
 	        laserWorking = false;
+	        laserIsLoading = false;
+	        laserLoad.disableLaserAnim();
 	        showLaser(false);
 
 	    }
