@@ -368,9 +368,8 @@ namespace mivoza{
 				GameObject RightEnd = (GameObject)Instantiate(floorPrefabRightEnd,new Vector2(0f,0f),Quaternion.identity);
 				LevelElements[LevelElementsPerFragment - 1].RightEnd = RightEnd;
 				RightEnd.transform.SetParent(LevelElements[LevelElementsPerFragment - 1].Middle.transform) ;
-				// The offset uses the left cap's width, so the right cap sits flush only when both
-				// caps are the same width.
-				RightEnd.transform.localPosition = new Vector2(floorMiddleElement.texture.width* pixelSize*0.5f+ floorLeftEnd.texture.width * pixelSize*0.5f,0f);
+				// Mirrors the left cap: half a middle width plus half the right cap's width.
+				RightEnd.transform.localPosition = new Vector2(floorMiddleElement.texture.width* pixelSize*0.5f+ floorRightEnd.texture.width * pixelSize*0.5f,0f);
 				RightEnd.transform.tag = "Right";
 				info.rightElement = LevelElements [LevelElementsPerFragment - 1].Middle;
 			}
@@ -419,7 +418,7 @@ namespace mivoza{
 			GameObject upperRightEndObject = (GameObject)Instantiate(upperPrefabRightEnd,new Vector2(0f,0f),Quaternion.identity);
 			upperElements[upperElementsPerFragment - 1].RightEnd = upperRightEndObject;
 			upperRightEndObject.transform.SetParent(upperElements[upperElementsPerFragment - 1].Middle.transform) ;
-			upperRightEndObject.transform.localPosition = new Vector2(upperMiddleElement.texture.width* pixelSize*0.5f+ upperLeftEnd.texture.width * pixelSize*0.5f,endsOffset.y);
+			upperRightEndObject.transform.localPosition = new Vector2(upperMiddleElement.texture.width* pixelSize*0.5f+ upperRightEnd.texture.width * pixelSize*0.5f,endsOffset.y);
 			upperRightEndObject.transform.tag = "Right";
 
 			generateUpperColliders ();
@@ -716,7 +715,7 @@ namespace mivoza{
 						GameObject rightEnd = (GameObject)Instantiate(floorPrefabRightEnd,new Vector2(0f,0f),Quaternion.identity);
 						LevelElements[i].RightEnd = rightEnd;
 						rightEnd.transform.SetParent(LevelElements[i].Middle.transform) ;
-						rightEnd.transform.localPosition = new Vector2(floorMiddleElement.texture.width* pixelSize*0.5f+ floorLeftEnd.texture.width * pixelSize*0.5f,0f);
+						rightEnd.transform.localPosition = new Vector2(floorMiddleElement.texture.width* pixelSize*0.5f+ floorRightEnd.texture.width * pixelSize*0.5f,0f);
 						rightEnd.transform.tag = "Right";
 					}
 
@@ -777,7 +776,7 @@ namespace mivoza{
 						GameObject rightEnd = (GameObject)Instantiate(upperPrefabRightEnd,new Vector2(0f,0f),Quaternion.identity);
 						upperElements[i].RightEnd = rightEnd;
 						rightEnd.transform.SetParent(upperElements[i].Middle.transform) ;
-						rightEnd.transform.localPosition = new Vector2(upperMiddleElement.texture.width* pixelSize*0.5f+ upperLeftEnd.texture.width * pixelSize*0.5f,endsOffset.y);
+						rightEnd.transform.localPosition = new Vector2(upperMiddleElement.texture.width* pixelSize*0.5f+ upperRightEnd.texture.width * pixelSize*0.5f,endsOffset.y);
 						rightEnd.transform.tag = "Right";
 					}
 
