@@ -124,11 +124,14 @@ namespace mivoza
             WWW www = new WWW("file://" + path);
             print("loading " + path);
             AudioClip clip = www.GetAudioClip(false);
-            while (clip.loadState != AudioDataLoadState.Loaded)
+            // A file that fails to load still counts, so the callers are called; its clip is kept
+            // nowhere.
+            while (clip.loadState != AudioDataLoadState.Loaded && clip.loadState != AudioDataLoadState.Failed)
                 yield return www;
             print("done loading: " + path);
 
-            loadedClips.Add(clip);
+            if (clip.loadState == AudioDataLoadState.Loaded)
+                loadedClips.Add(clip);
 
             // The file extension is stripped so the clip name matches the inspector clip names; a
             // name with no dot gives an index of -1 and Substring throws.
@@ -140,7 +143,7 @@ namespace mivoza
             // all switch over together.
             foreach (AudioElement a in audioElements)
             {
-                if (a.clip.name == clip.name)
+                if (a.clip.name == clip.name && clip.loadState == AudioDataLoadState.Loaded)
                 {
                     Console.Log("Clip set to a new type: " + clip.name + " elem name: " + a.clip.name);
                     a.clipFromFile = clip;
