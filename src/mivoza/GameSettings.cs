@@ -173,8 +173,8 @@ namespace mivoza
 
         /// <summary>
         /// The next four fields delay re-seeking the current track. setMusic stores the target
-        /// offset in pos and clears did; Update then applies pos once, after the accumulator has
-        /// passed 0.4.
+        /// offset in pos and clears did and the accumulator; Update then applies pos once, after
+        /// the accumulator has passed 0.4.
         /// </summary>
         float once = 0;
         bool did = false;
@@ -201,10 +201,8 @@ namespace mivoza
                 return;
             }
 
-            // This adds the total time since startup, not the frame delta, so once grows quickly
-            // and usually passes 0.4 within a few frames. It is never reset, so after the first
-            // pass the seek runs on the first frame after each setMusic call.
-            once += Time.time;
+            // The frame times since setMusic add up, so the seek runs 0.4 s after it.
+            once += Time.deltaTime;
 
             if (once >= 0.4f && !did)
             {
@@ -302,6 +300,7 @@ namespace mivoza
             
             // Arms the delayed seek in Update so it re-applies this offset.
             did = false;
+            once = 0;
             pos = time;
             
             switch(needWorld)
