@@ -124,8 +124,8 @@ namespace mivoza{
 
 		/// <summary>
 		/// This rebuilds the element tables from an existing fragment in the hierarchy. It needs a
-		/// child of this object tagged LevelParent, holding children tagged UpperElements and
-		/// FloorElements.
+		/// child of this object tagged LevelParent, holding a child tagged FloorElements and, when
+		/// the fragment has an upper row, one tagged UpperElements.
 		/// </summary>
 		public void ReconnectLevel()
 		{
@@ -160,8 +160,9 @@ namespace mivoza{
 
 			// Old collider objects are removed first. Otherwise they would be counted as elements
 			// below, because the child counts include every child.
-			if(upperParent!=null && floorParent!=null)
+			if(floorParent!=null)
 			{
+				if(upperParent!=null)
 				foreach(Transform child in upperParent.transform)
 				{
 					if(child.CompareTag("LevelCollider"))
@@ -189,7 +190,7 @@ namespace mivoza{
 			// Counts are taken after the colliders are destroyed, so every remaining child is
 			// treated as a middle element.
 			LevelElementsPerFragment = floorParent.transform.childCount;
-			upperElementsPerFragment = upperParent.transform.childCount;
+			upperElementsPerFragment = upperParent!=null ? upperParent.transform.childCount : 0;
 			LevelElements = new LevelElement[LevelElementsPerFragment];
 			upperElements = new LevelElement[upperElementsPerFragment];
 			for(int i = 0;i<LevelElements.Length;i++)
@@ -738,6 +739,8 @@ namespace mivoza{
 			generateFloorColliders ();
 
 			//UPPER
+			if(upperParent==null)
+				return;
 			float upperOffset = upperPlatformSpriteOffset * pixelSize;
 			upperParent.transform.localPosition = new Vector2(0f,heightOffsetUpper+upperOffset);
 			for (int i = 0; i < upperElementsPerFragment; i++) 
