@@ -130,7 +130,8 @@ namespace mivoza
                 yield return www;
             print("done loading: " + path);
 
-            if (clip.loadState == AudioDataLoadState.Loaded)
+            bool loaded = clip.loadState == AudioDataLoadState.Loaded;
+            if (loaded)
                 loadedClips.Add(clip);
 
             // The file extension is stripped so the clip name matches the inspector clip names; a
@@ -143,7 +144,7 @@ namespace mivoza
             // all switch over together.
             foreach (AudioElement a in audioElements)
             {
-                if (a.clip.name == clip.name && clip.loadState == AudioDataLoadState.Loaded)
+                if (a.clip.name == clip.name && loaded)
                 {
                     Console.Log("Clip set to a new type: " + clip.name + " elem name: " + a.clip.name);
                     a.clipFromFile = clip;
