@@ -32,7 +32,7 @@ namespace mivoza
         public int allPowerupsCount;
         public int jumpsCountForAchiev;
 
-        [HeaderAttribute("power ups settings")]
+        [Header("power ups settings")]
         public float shieldDuration = 14f;
         public float magnesDuration = 8f;
         public float slowmotionDuration = 4f;

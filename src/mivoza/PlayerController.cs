@@ -5,8 +5,8 @@ namespace mivoza
 {
     public class PlayerController : MonoBehaviour
     {
-        [HeaderAttribute("Basic")]
-        [SpaceAttribute(10)]
+        [Header("Basic")]
+        [Space(10)]
         public bool grounded;
 
         public FollowTarget cameraTarget;
@@ -30,9 +30,9 @@ namespace mivoza
         public Animator smokeAnim;
         private float specialIdleTimer;
         private float specialIdleInvokeTime = 2;
-        [RangeAttribute(0.1f,5)]
+        [Range(0.1f,5)]
         public float minSpecialIdleInvokeTime;
-        [RangeAttribute(0.1f, 10)]
+        [Range(0.1f, 10)]
         public float maxSpecialIdleInvokeTime;
         public GameObject jetParticle;
         public ParticleSystem runParticle;
@@ -61,8 +61,8 @@ namespace mivoza
 
 
 
-        [HeaderAttribute("Magnes")]
-        [SpaceAttribute(10)]
+        [Header("Magnes")]
+        [Space(10)]
         public float magnesDuration = 4f;
         private bool magnesActive;
         private float magnesTimer;
@@ -72,8 +72,8 @@ namespace mivoza
         public SpriteRenderer magnesSprite_up, magnesSprite_down;
 
 
-        [HeaderAttribute("Shield")]
-        [SpaceAttribute(10)]
+        [Header("Shield")]
+        [Space(10)]
         public float shieldColorChangeSpeed = 5;
         public float shieldDuration = 1;
         private bool shieldActive;
@@ -88,8 +88,8 @@ namespace mivoza
 
 
 
-        [HeaderAttribute("Slowmotion")]
-        [SpaceAttribute(10)]
+        [Header("Slowmotion")]
+        [Space(10)]
         public float targetSlowmotionTimeSale = 0.5f;
         public float slowmotionDuration = 4f;
         private bool slowmotionActive;
@@ -101,8 +101,8 @@ namespace mivoza
 
 
 
-        [HeaderAttribute("ExtraJump")]
-        [SpaceAttribute(10)]
+        [Header("ExtraJump")]
+        [Space(10)]
         public SpriteRenderer extraJumpSprite_up, extraJumpSprite_down;
         public float extraJumpDuration = 3;
         public float extraJumpMultiplier = 1.4f;
@@ -110,8 +110,8 @@ namespace mivoza
         private float extraJumpTimer;
 
 
-        [HeaderAttribute("SmallJump")]
-        [SpaceAttribute(10)]
+        [Header("SmallJump")]
+        [Space(10)]
         public SpriteRenderer smallJumpSprite_up, smallJumpSprite_down;
         public float smallJumpDuration = 3;
         public float smallJumpMultiplier = 0.4f;
@@ -119,8 +119,8 @@ namespace mivoza
         private bool smallJumpActive;
         private float smallJumpTimer;
 
-        [HeaderAttribute("SpeedUp")]
-        [SpaceAttribute(10)]
+        [Header("SpeedUp")]
+        [Space(10)]
         public SpriteRenderer speedupSprite_up, speedupSprite_down;
         public float speedupDuration = 3f;
         public float speedUpMultiplier = 1.25f;
@@ -149,7 +149,7 @@ namespace mivoza
 
         private bool specialJump;
 
-        [HeaderAttribute("Sounds")]
+        [Header("Sounds")]
         public AudioSource movingSound;
         public AudioSource hitGroundSound;
         public AudioSource jumpSound;
