@@ -102,7 +102,7 @@ namespace mivoza{
 					child.getSizeFromSprite();
 					// Uses local positions, so these bounds are relative to this object and not in
 					// world space.
-					Vector2 childPos = (Vector2)child.transform.localPosition;
+					Vector2 childPos = child.transform.localPosition;
 					float halfW = child.elementWidth*0.5f;
 					float halfH= child.elementHeight*0.5f;
 						if(childPos.x - halfW < minX)

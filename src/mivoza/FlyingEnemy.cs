@@ -75,7 +75,7 @@ namespace mivoza
 
 		void shoot()
 		{
-			GameObject missleObject = (GameObject)Instantiate(misslePrefab, missleInitPos.position, Quaternion.identity);
+			GameObject missleObject = Instantiate(misslePrefab, missleInitPos.position, Quaternion.identity);
 			ElectricMissle missleComp = missleObject.GetComponent<ElectricMissle>();
 			// Missiles always travel left.
 			missleComp.startMoving(new Vector3(-1.0f, 0.0f, 0.0f));

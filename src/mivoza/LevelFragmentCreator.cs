@@ -338,7 +338,7 @@ namespace mivoza{
 			{
 				LevelElements[i] = new LevelElement();
 
-				GameObject newElement = (GameObject)Instantiate(floorPrefabMiddle,new Vector3(0f,0f,0f),Quaternion.identity);
+				GameObject newElement = Instantiate(floorPrefabMiddle,new Vector3(0f,0f,0f),Quaternion.identity);
 				newElement.transform.SetParent(floorParent.transform);
 				newElement.transform.localPosition = new Vector2(actX,0f);
 				// Each middle starts one texture width after the last, so element i sits at i *
@@ -353,7 +353,7 @@ namespace mivoza{
 
 			if(addLeftEnd)
 			{
-				GameObject leftEnd = (GameObject)Instantiate(floorPrefabLeftEnd,new Vector2(0f,0f),Quaternion.identity);
+				GameObject leftEnd = Instantiate(floorPrefabLeftEnd,new Vector2(0f,0f),Quaternion.identity);
 				LevelElements[0].LeftEnd = leftEnd;
 				leftEnd.transform.SetParent(LevelElements[0].Middle.transform) ;
 				// The cap centre is half a middle width plus half a cap width left of the middle's
@@ -366,7 +366,7 @@ namespace mivoza{
 
 			if(addRightEnd)
 			{
-				GameObject RightEnd = (GameObject)Instantiate(floorPrefabRightEnd,new Vector2(0f,0f),Quaternion.identity);
+				GameObject RightEnd = Instantiate(floorPrefabRightEnd,new Vector2(0f,0f),Quaternion.identity);
 				LevelElements[LevelElementsPerFragment - 1].RightEnd = RightEnd;
 				RightEnd.transform.SetParent(LevelElements[LevelElementsPerFragment - 1].Middle.transform) ;
 				// Mirrors the left cap: half a middle width plus half the right cap's width.
@@ -399,7 +399,7 @@ namespace mivoza{
 			{
 				upperElements[i] = new LevelElement();
 
-				GameObject newElement = (GameObject)Instantiate(upperPrefabMiddle,new Vector3(0f,0f,0f),Quaternion.identity);
+				GameObject newElement = Instantiate(upperPrefabMiddle,new Vector3(0f,0f,0f),Quaternion.identity);
 				newElement.transform.SetParent(upperParent.transform);
 				newElement.transform.localPosition = new Vector2(actX,0f);
 				actX += upperMiddleElement.texture.width * pixelSize;
@@ -410,13 +410,13 @@ namespace mivoza{
 
 			//making ends for level fragment
 
-			GameObject upperLeftEndObject = (GameObject)Instantiate(upperPrefabLeftEnd,new Vector2(0f,0f),Quaternion.identity);
+			GameObject upperLeftEndObject = Instantiate(upperPrefabLeftEnd,new Vector2(0f,0f),Quaternion.identity);
 			upperElements[0].LeftEnd = upperLeftEndObject;
 			upperLeftEndObject.transform.SetParent(upperElements[0].Middle.transform) ;
 			upperLeftEndObject.transform.localPosition = new Vector2(-upperMiddleElement.texture.width* pixelSize*0.5f- upperLeftEnd.texture.width * pixelSize*0.5f,endsOffset.y);
 			upperLeftEndObject.transform.tag = "Left";
 
-			GameObject upperRightEndObject = (GameObject)Instantiate(upperPrefabRightEnd,new Vector2(0f,0f),Quaternion.identity);
+			GameObject upperRightEndObject = Instantiate(upperPrefabRightEnd,new Vector2(0f,0f),Quaternion.identity);
 			upperElements[upperElementsPerFragment - 1].RightEnd = upperRightEndObject;
 			upperRightEndObject.transform.SetParent(upperElements[upperElementsPerFragment - 1].Middle.transform) ;
 			upperRightEndObject.transform.localPosition = new Vector2(upperMiddleElement.texture.width* pixelSize*0.5f+ upperRightEnd.texture.width * pixelSize*0.5f,endsOffset.y);
@@ -539,7 +539,7 @@ namespace mivoza{
 			collidersUpper.Add (collider);
 
 			//platform control
-			GameObject triger = (GameObject)Instantiate(this.platformTriggerPrefab,new Vector2(0,0),Quaternion.identity);
+			GameObject triger = Instantiate(this.platformTriggerPrefab,new Vector2(0,0),Quaternion.identity);
 			PlatformControl cntrl = triger.GetComponent<PlatformControl>();
 			cntrl.controledCollider = bc;
 			BoxCollider2D r1 = triger.GetComponent<Collider2D> () as BoxCollider2D;
@@ -700,7 +700,7 @@ namespace mivoza{
 					if(LevelElements[i].LeftEnd==null && i!=0 && LevelElements[i-1].Middle.activeInHierarchy==false)
 					{
 						//create LeftEnd
-						GameObject leftEnd = (GameObject)Instantiate(floorPrefabLeftEnd,new Vector2(0f,0f),Quaternion.identity);
+						GameObject leftEnd = Instantiate(floorPrefabLeftEnd,new Vector2(0f,0f),Quaternion.identity);
 						LevelElements[i].LeftEnd = leftEnd;
 						leftEnd.transform.SetParent(LevelElements[i].Middle.transform) ;
 						leftEnd.transform.localPosition = new Vector2(-floorMiddleElement.texture.width* pixelSize*0.5f- floorLeftEnd.texture.width * pixelSize*0.5f,0f);
@@ -713,7 +713,7 @@ namespace mivoza{
 					if(LevelElements[i].RightEnd==null && i < LevelElementsPerFragment-1 && LevelElements[i+1].Middle.activeInHierarchy==false)
 					{
 						//create RightEnd
-						GameObject rightEnd = (GameObject)Instantiate(floorPrefabRightEnd,new Vector2(0f,0f),Quaternion.identity);
+						GameObject rightEnd = Instantiate(floorPrefabRightEnd,new Vector2(0f,0f),Quaternion.identity);
 						LevelElements[i].RightEnd = rightEnd;
 						rightEnd.transform.SetParent(LevelElements[i].Middle.transform) ;
 						rightEnd.transform.localPosition = new Vector2(floorMiddleElement.texture.width* pixelSize*0.5f+ floorRightEnd.texture.width * pixelSize*0.5f,0f);
@@ -765,7 +765,7 @@ namespace mivoza{
 					if(upperElements[i].LeftEnd==null && i!=0 && upperElements [i-1].Middle.activeInHierarchy==false)
 					{
 						//create LeftEnd
-						GameObject leftEnd = (GameObject)Instantiate(upperPrefabLeftEnd,new Vector2(0f,0f),Quaternion.identity);
+						GameObject leftEnd = Instantiate(upperPrefabLeftEnd,new Vector2(0f,0f),Quaternion.identity);
 						upperElements[i].LeftEnd= leftEnd;
 						leftEnd.transform.SetParent(upperElements [i].Middle.transform) ;
 						leftEnd.transform.localPosition = new Vector2(-upperMiddleElement.texture.width* pixelSize*0.5f- upperLeftEnd.texture.width * pixelSize*0.5f,endsOffset.y);
@@ -776,7 +776,7 @@ namespace mivoza{
 					if(upperElements[i].RightEnd==null && i < upperElementsPerFragment-1 && upperElements [i+1].Middle.activeInHierarchy==false)
 					{
 						//create RightEnd
-						GameObject rightEnd = (GameObject)Instantiate(upperPrefabRightEnd,new Vector2(0f,0f),Quaternion.identity);
+						GameObject rightEnd = Instantiate(upperPrefabRightEnd,new Vector2(0f,0f),Quaternion.identity);
 						upperElements[i].RightEnd = rightEnd;
 						rightEnd.transform.SetParent(upperElements[i].Middle.transform) ;
 						rightEnd.transform.localPosition = new Vector2(upperMiddleElement.texture.width* pixelSize*0.5f+ upperRightEnd.texture.width * pixelSize*0.5f,endsOffset.y);
