@@ -405,8 +405,7 @@ public class LevelMenu : MonoBehaviour
 				
 				PlayerPrefs.SetInt("CurrentLevel",level);
 				int world = PlayerPrefs.GetInt("CurrentWorld",1);
-				int lev = level;
-				string pref = "World" + world.ToString() + "_Level" + lev.ToString() + "_CurrentCheckpoint";
+				string pref = "World" + world.ToString() + "_Level" + level.ToString() + "_CurrentCheckpoint";
 				PlayerPrefs.SetInt(pref,0);
 				resetDiedOnce();
 				
@@ -428,7 +427,7 @@ public class LevelMenu : MonoBehaviour
 					
 				} else 
 				{
-					SceneManager.LoadSceneAsync("World" + world.ToString() + "_Level" + lev.ToString());
+					SceneManager.LoadSceneAsync("World" + world.ToString() + "_Level" + level.ToString());
 					
 				}
 				
@@ -444,15 +443,14 @@ public class LevelMenu : MonoBehaviour
 				
 				PlayerPrefs.SetInt("CurrentLevel",level);
 				int world = PlayerPrefs.GetInt("CurrentWorld",1);
-				int lev = level;
 				
 				
 				PlayerPrefs.SetInt("CurrentLevel",level);
 				
-				string pref = "World" + world.ToString() + "_Level" + lev.ToString() + "_CurrentCheckpoint";
+				string pref = "World" + world.ToString() + "_Level" + level.ToString() + "_CurrentCheckpoint";
 				PlayerPrefs.SetInt(pref,0);
 				
-				SceneManager.LoadSceneAsync("World" + world.ToString() + "_Level" + lev.ToString());
+				SceneManager.LoadSceneAsync("World" + world.ToString() + "_Level" + level.ToString());
 				
 			}
 			

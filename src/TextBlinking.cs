@@ -33,10 +33,9 @@ public class TextBlinking : MonoBehaviour {
 
     // Update is called once per frame
     void Update () {
-        float a = sr.color.a;
         // PingPong over one unit gives a full fade out and back every two seconds; the colour is
         // always forced to white.
-        a = Mathf.PingPong(Time.time, 1);
+        float a = Mathf.PingPong(Time.time, 1);
         sr.color = new Color(1, 1, 1, a);
     }
 

@@ -188,16 +188,12 @@ namespace mivoza
             // Gravity is reset to its default before loading, because Physics2D.gravity persists
             // across scene loads.
             Physics2D.gravity = new Vector2(0, -9.81f);
-            int world = PlayerPrefs.GetInt("CurrentWorld", 1);
-            int level = PlayerPrefs.GetInt("CurrentLevel", 1);
             SceneManager.LoadSceneAsync(SceneManager.GetActiveScene().name);
         }
 
         public void reloadScene()
         {
             Physics2D.gravity = new Vector2(0, -9.81f);
-            int world = PlayerPrefs.GetInt("CurrentWorld", 1);
-            int level = PlayerPrefs.GetInt("CurrentLevel", 1);
             SceneManager.LoadSceneAsync("MidLoading");
         }
     }

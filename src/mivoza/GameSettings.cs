@@ -715,10 +715,7 @@ namespace mivoza
         /// </summary>
         public bool isAchivCollectedCellsAccomplished(int world,int level)
         {
-            int currentWorld = world;
-            int currentLevel = level;
-
-            string preff = "World" + currentWorld.ToString() + "_Level" + currentLevel.ToString() + "CollectedCells_achiev";
+            string preff = "World" + world.ToString() + "_Level" + level.ToString() + "CollectedCells_achiev";
 
             int value = PlayerPrefs.GetInt(preff, 0);
 
