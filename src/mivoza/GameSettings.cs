@@ -173,13 +173,13 @@ namespace mivoza
 
         /// <summary>
         /// The next four fields delay re-seeking the current track. setMusic stores the target
-        /// offset in pos and clears did and the accumulator; Update then applies pos once, after
-        /// the accumulator has passed 0.4.
+        /// offset in seekTime and clears seekDone and seekTimer; Update then applies seekTime once,
+        /// after seekTimer has passed 0.4.
         /// </summary>
-        float once = 0;
-        bool did = false;
+        float seekTimer = 0;
+        bool seekDone = false;
         AudioSource current = null;
-        float pos;
+        float seekTime;
         
         bool isFading = false;
         float fadingTimer = 0;
@@ -202,14 +202,14 @@ namespace mivoza
             }
 
             // The frame times since setMusic add up, so the seek runs 0.4 s after it.
-            once += Time.deltaTime;
+            seekTimer += Time.deltaTime;
 
-            if (once >= 0.4f && !did)
+            if (seekTimer >= 0.4f && !seekDone)
             {
-                did = true;
+                seekDone = true;
                 // The seek is repeated here because setting time right after Play in setMusic may
                 // not hold. This second seek puts the track at the checkpoint offset again.
-                current.time = pos;
+                current.time = seekTime;
             }
 
             if(isFading)
@@ -284,7 +284,7 @@ namespace mivoza
         /// <summary>
         /// Picks the ambience and track for the world and level, then starts the track at the
         /// checkpoint offset. Worlds outside 1-3 match no case, so current keeps its previous
-        /// value; if nothing was set before, line 324 throws.
+        /// value; if nothing was set before, setting its ignoreListenerVolume throws.
         /// </summary>
         public void setMusic(int checkpoint)
         {
@@ -299,9 +299,9 @@ namespace mivoza
             float time = getMusicPlayTime(checkpoint);
             
             // Arms the delayed seek in Update so it re-applies this offset.
-            did = false;
-            once = 0;
-            pos = time;
+            seekDone = false;
+            seekTimer = 0;
+            seekTime = time;
             
             switch(needWorld)
             {
