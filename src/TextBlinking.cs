@@ -9,12 +9,12 @@ using UnityEngine.UI;
 [RequireComponent(typeof(Image))]
 public class TextBlinking : MonoBehaviour {
 
-    Image sr;
+    Image image;
     public bool resetTimeScale;
 
     // Use this for initialization
     void Awake () {
-        sr = GetComponent<Image>();
+        image = GetComponent<Image>();
         if (resetTimeScale)
         {
             Time.timeScale = 1;
@@ -28,7 +28,7 @@ public class TextBlinking : MonoBehaviour {
 
     void OnEnable()
     {
-        sr = GetComponent<Image>();
+        image = GetComponent<Image>();
     }
 
     // Update is called once per frame
@@ -36,7 +36,7 @@ public class TextBlinking : MonoBehaviour {
         // PingPong over one unit gives a full fade out and back every two seconds; the colour is
         // always forced to white.
         float a = Mathf.PingPong(Time.time, 1);
-        sr.color = new Color(1, 1, 1, a);
+        image.color = new Color(1, 1, 1, a);
     }
 
 }

@@ -66,14 +66,14 @@ namespace mivoza
         {
             if (moveCamera)
             {
-                Vector3 _v3 = new Vector3(followX ? target.position.x + offsetX : transform.position.x,
+                Vector3 followPos = new Vector3(followX ? target.position.x + offsetX : transform.position.x,
                                          followY ? target.position.y + offsetY : transform.position.y, transform.position.z);
 
                 // brakeCamera is never cleared here, so once braking starts the normal follow does
                 // not resume.
                 if (!getToTarget && !brakeCamera)
                 {
-                    transform.position = _v3;
+                    transform.position = followPos;
                 }
                 else if (brakeCamera)
                 {
@@ -83,7 +83,7 @@ namespace mivoza
                 }
                 else if (getToTarget)
                 {
-                    _v3 = new Vector3(followX ? target.position.x : transform.position.x,
+                    followPos = new Vector3(followX ? target.position.x : transform.position.x,
                                     followY ? target.position.y : transform.position.y, transform.position.z);
                     if (followX && dir == -1)
                     {
@@ -98,8 +98,8 @@ namespace mivoza
                         getToTarget = false;
                         currentX = 0;
                     }
-                    _v3.x += currentX;
-                    transform.position = _v3;
+                    followPos.x += currentX;
+                    transform.position = followPos;
                     // The move counts as finished at 99% of tempOffset because SmoothDamp only
                     // approaches its goal asymptotically. For example, a tempOffset of 10 stops at
                     // 9.9.

@@ -539,18 +539,18 @@ namespace mivoza{
 			collidersUpper.Add (collider);
 
 			//platform control
-			GameObject triger = Instantiate(this.platformTriggerPrefab,new Vector2(0,0),Quaternion.identity);
-			PlatformControl cntrl = triger.GetComponent<PlatformControl>();
+			GameObject trigger = Instantiate(this.platformTriggerPrefab,new Vector2(0,0),Quaternion.identity);
+			PlatformControl cntrl = trigger.GetComponent<PlatformControl>();
 			cntrl.controledCollider = bc;
-			BoxCollider2D r1 = triger.GetComponent<Collider2D> () as BoxCollider2D;
-			r1.size = new Vector2(width,upperMiddleElement.texture.height * pixelSize * upperColliderSizeMul);
-			triger.transform.SetParent (collider.transform);
+			BoxCollider2D triggerBox = trigger.GetComponent<Collider2D> () as BoxCollider2D;
+			triggerBox.size = new Vector2(width,upperMiddleElement.texture.height * pixelSize * upperColliderSizeMul);
+			trigger.transform.SetParent (collider.transform);
 			// The trigger sits a full collider height above the box, plus 0.001, so it overlaps
 			// the space just above the platform rather than the box itself.
-			triger.transform.localPosition =  new Vector2 (0, upperMiddleElement.texture.height * pixelSize * upperColliderSizeMul+0.001f);
+			trigger.transform.localPosition =  new Vector2 (0, upperMiddleElement.texture.height * pixelSize * upperColliderSizeMul+0.001f);
 			// The trigger is tracked here so that UpdateLevel destroys it along with the box. Its
 			// edge child is parented to the box and goes with it.
-			collidersUpper.Add(triger);
+			collidersUpper.Add(trigger);
 
 			//edge ejector
 			GameObject edgeEjector = new GameObject ();
