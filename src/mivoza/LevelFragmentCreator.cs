@@ -599,7 +599,7 @@ namespace mivoza{
 			collider.transform.SetParent (floorParent.transform);
 
 			collider.transform.localPosition = new Vector2 (startIndex * floorMiddleElement.texture.width * pixelSize + count * floorMiddleElement.texture.width * pixelSize * 0.5f - floorMiddleElement.texture.width * pixelSize * 0.5f, 0);
-			collider.layer = 9;
+			collider.layer = LayerMask.NameToLayer("FloorPlatform");
 
 			collidersFloor.Add (collider);
 
