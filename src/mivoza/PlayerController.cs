@@ -634,8 +634,8 @@ namespace mivoza
                     slowmotionSprite_up.color = new Color(1, 1, 1, Mathf.SmoothStep(slowmotionSprite_up.color.a, 1, slowmotionTimer));
                     slowmotionSprite_down.color = new Color(1, 1, 1, Mathf.SmoothStep(slowmotionSprite_down.color.a, 1, slowmotionTimer));
                 }
-                    // Ending restores the saved speed and time scale, so collecting a second slow
-                    // motion while one runs saves the slowed values as the ones to restore.
+                    // Ending restores the speed and time scale saved at the pickup; CollectableElement
+                    // raises no second slow motion while one runs.
                     if (slowmotionTimer >= slowmotionDuration) {
                     GameSettings.Instance.gameParams.gameSpeed = oldGameSpeed;
                     Time.timeScale = initTimeScale;
